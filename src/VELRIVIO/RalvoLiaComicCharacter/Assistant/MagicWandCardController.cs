@@ -11,7 +11,7 @@ namespace RalvoLia.Cyvaro
 
     public class VELRIVEX_MagicWandCardController : SuitProviderCardController
     {
-        public VELRIVEX_MagicWandCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController)
+        public VELRIVEX_MagicWandCardController(Card card, TurnTakerController turnTakerController) : base(card, turnTakerController, new string[0])
         {
             SpecialStringMaker.ShowSpecialString(() => "Selected suit: " + GetMostRecentlySelectedSuit());
         }
