@@ -142,7 +142,7 @@ namespace RalvoLia
 
 				if (locationToRevealFrom.IsDeck)
 				{
-					IEnumerator shuffleRoutine = ShuffleDeck(cc, cc.DecisionMaker, cc.TurnTaker.Deck);
+					IEnumerator shuffleRoutine = ShuffleDeck(cc, cc.DecisionMaker, locationToRevealFrom);
 					if (cc.UseUnityCoroutines)
 					{
 						yield return cc.GameController.StartCoroutine(shuffleRoutine);

@@ -374,7 +374,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             return GameController.SelectAndPerformFunction(new SelectFunctionDecision(GameController, hero, functions, optional, cardSource: GetCardSource()));
         }
 
-        public IEnumerator EachPlayerDrawsACard(Func<HeroTurnTaker, bool> heroCriteria = null, bool optional = false, bool allowAutoDraw = true)
+        public IEnumerator EachPlayerDrawsACard(Func<HeroTurnTaker, bool> heroCriteria = null, bool optional = true, bool allowAutoDraw = true)
             => GameController.EachPlayerDrawsACard(heroCriteria, optional, GetCardSource());
 
         public IEnumerator EachPlayerLooksAtTheTopCardOfTheirDeckThenReplacesItOrDiscardsIt(TurnTakerController turnTakerController)
