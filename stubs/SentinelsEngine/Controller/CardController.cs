@@ -19,6 +19,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         internal readonly List<ITrigger> SideTriggers = new List<ITrigger>();
         internal bool AddingStartOfGameTriggers;
         internal bool IsPowerContributor;
+        internal TurnPhase PhaseActionCountIncreasedIn;
 
         public CardController(Card card, TurnTakerController turnTakerController)
         {
@@ -99,8 +100,9 @@ namespace Handelabra.Sentinels.Engine.Controller
         public ITrigger AddPhaseChangeTrigger(Func<TurnTaker, bool> turnTakerCriteria, Func<Phase, bool> phaseCriteria, Func<PhaseChangeAction, bool> additionalCriteria, Func<PhaseChangeAction, IEnumerator> response, TriggerType[] types, TriggerTiming timing, bool ignoreBattleZone = false)
             => AddTrigger<PhaseChangeAction>(p => turnTakerCriteria(p.ToPhase.TurnTaker) && phaseCriteria(p.ToPhase.Phase) && additionalCriteria(p), response, types, timing);
 
+        // The phase gets the extra actions once: at its start, or after any action in it once the criteria hold.
         public ITrigger AddAdditionalPhaseActionTrigger(Func<TurnTaker, bool> turnTakerCriteria, Phase phase, int number)
-            => AddTrigger<PhaseChangeAction>(p => p.ToPhase.Phase == phase && turnTakerCriteria(p.ToPhase.TurnTaker), p => GameController.ChangePhaseActionCount(p.ToPhase, number), TriggerType.ModifyPhaseActions, TriggerTiming.After);
+            => AddTrigger<GameAction>(a => MayIncreasePhaseActionCount(turnTakerCriteria, phase), a => IncreasePhaseActionCountIfInPhase(turnTakerCriteria, phase, number), TriggerType.ModifyPhaseActions, TriggerTiming.After);
 
         public ITrigger AddIncreaseDamageTrigger(Func<DealDamageAction, bool> criteria, int amount)
             => AddTrigger<DealDamageAction>(criteria, dd => GameController.IncreaseDamage(dd, amount, GetCardSource()), TriggerType.IncreaseDamage, TriggerTiming.Before);
@@ -253,10 +255,16 @@ namespace Handelabra.Sentinels.Engine.Controller
         public IEnumerator IncreasePhaseActionCountIfInPhase(Func<TurnTaker, bool> turnTakerCriteria, Phase phase, int number = 1)
         {
             TurnPhase active = Game.ActiveTurnPhase;
-            if (active != null && active.Phase == phase && turnTakerCriteria(active.TurnTaker))
+            if (MayIncreasePhaseActionCount(turnTakerCriteria, phase))
+            {
+                PhaseActionCountIncreasedIn = active;
                 GameController.ExhaustCoroutine(GameController.ChangePhaseActionCount(active, number));
+            }
             yield break;
         }
+
+        private bool MayIncreasePhaseActionCount(Func<TurnTaker, bool> turnTakerCriteria, Phase phase)
+            => Game.ActiveTurnPhase is TurnPhase active && active.Phase == phase && active != PhaseActionCountIncreasedIn && turnTakerCriteria(active.TurnTaker);
 
         public IEnumerator AdditionalPhaseActionThisTurn(TurnTaker turnTaker, Phase phase, int number) => GameController.AdditionalPhaseActionThisTurn(turnTaker, phase, number);
 

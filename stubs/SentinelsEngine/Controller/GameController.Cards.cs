@@ -276,6 +276,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             Say(card.Title + " is incapacitated!");
             var cc = (HeroCharacterCardController)FindCardController(card);
             RemoveCardTriggers(cc);
+            ExpireStatusEffects(e => e.CardDestroyedExpiryCriteria.Card == card);
             var others = card.Owner.AllCards.Where(c => !c.IsCharacter && !c.IsOutOfGame).ToList();
             ExhaustCoroutine(cc.RemoveCardsFromGameInternal(others));
             if (Game.HeroTurnTakers.All(h => h.IsIncapacitatedOrOutOfGame))
