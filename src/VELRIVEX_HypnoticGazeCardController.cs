@@ -39,7 +39,7 @@ namespace RalvoLia.Zywen
                 if (UseUnityCoroutines)
                     yield return ReduceDamageDealtByThatTargetUntilTheStartOfYourNextTurnResponse(dda, 1);
                 else
-                    ReduceDamageDealtByThatTargetUntilTheStartOfYourNextTurnResponse(dda, 1);
+                    GameController.ExhaustCoroutine(ReduceDamageDealtByThatTargetUntilTheStartOfYourNextTurnResponse(dda, 1));
                 damagedTargets.Add(dda.Target);
             }
             yield break;
