@@ -180,10 +180,12 @@ namespace Handelabra.Sentinels.Engine.Model
 
         private IEnumerable<Card> AllCards => _cardController.GameController.Game.AllCards;
 
-        // The strings that show now; one that cannot be computed is left out.
+        // The strings that show now (none for a face-down card, which has no text); one that cannot be computed is left out.
         public IEnumerable<string> GetSpecialStrings()
         {
             var result = new List<string>();
+            if (_cardController.Card.IsFaceDown)
+                return result;
             foreach (SpecialString s in _strings)
             {
                 try
