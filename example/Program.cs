@@ -117,7 +117,7 @@ namespace RalvoLia.Example
                     break;
                 case "top":
                     {
-                        Card card = FindCard(rest, _game.Game.AllCards.Where(c => !c.IsInPlay && !c.IsOutOfGame && !c.IsOffToTheSide && !c.IsCharacter).OrderBy(c => c.Location.TopCard == c ? 1 : 0));
+                        Card card = FindCard(rest, _game.Game.AllCards.Where(c => !c.IsInPlay && !c.IsOutOfGame && !c.IsOffToTheSide && !c.IsCharacter).OrderBy(c => c.IsInDeck ? (c.Location.TopCard == c ? 1 : 0) : c.IsInTrash ? 2 : 3));
                         if (card != null)
                             _game.PutOnTopOfDeck(card);
                         break;
