@@ -186,6 +186,7 @@ namespace RalvoLia.Tests
             Hit(play, dragon, 3);
             Assert.Contains("Gold Dragon had the dragon knocked out of him!", play.Log);
             Assert.True(human.IsInPlay && dragon.IsOffToTheSide);
+            Assert.Equal(25, human.HitPoints);
         }
 
         [Theory]

@@ -326,6 +326,9 @@ namespace Handelabra.Sentinels.Engine.Controller
                 arriving.MaximumHitPoints = max;
                 foreach (Card c in nextTo) Relocate(c, arriving.NextToLocation, false, false);
                 foreach (Card c in under) Relocate(c, arriving.UnderLocation, false, false);
+                // Damage on its way to the card that left goes to the card that took its place.
+                foreach (DealDamageAction dd in _actionsInProgress.OfType<DealDamageAction>().Where(d => d.Target == leaving))
+                    dd.Target = arriving;
                 Say(leaving.Title + " switches to " + arriving.Title + ".");
                 AddCardTriggers(FindCardController(arriving));
             });

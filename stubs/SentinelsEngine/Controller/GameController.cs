@@ -15,6 +15,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         private readonly Dictionary<StatusEffect, StatusEffectTrigger> _statusEffectTriggers = new Dictionary<StatusEffect, StatusEffectTrigger>();
         private readonly Dictionary<CardControllerListType, List<CardController>> _cardControllerLists = new Dictionary<CardControllerListType, List<CardController>>();
         private readonly List<Tuple<CardController, Func<GameAction, bool>>> _inhibitorExceptions = new List<Tuple<CardController, Func<GameAction, bool>>>();
+        private readonly List<GameAction> _actionsInProgress = new List<GameAction>();
         internal readonly List<ITrigger> Triggers = new List<ITrigger>();
         internal readonly List<StatusEffect> StatusEffectControllers = new List<StatusEffect>();
         public List<TurnTakerController> TurnTakerControllers { get; } = new List<TurnTakerController>();
@@ -149,14 +150,22 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             if (Game.IsGameOver)
                 return;
-            RunTriggers(action, TriggerTiming.Before);
-            if (action.IsCancelled || Game.IsGameOver)
-                return;
-            perform();
-            action.Performed = true;
-            if (action.IsCancelled || Game.IsGameOver)
-                return;
-            RunTriggers(action, TriggerTiming.After);
+            _actionsInProgress.Add(action);
+            try
+            {
+                RunTriggers(action, TriggerTiming.Before);
+                if (action.IsCancelled || Game.IsGameOver)
+                    return;
+                perform();
+                action.Performed = true;
+                if (action.IsCancelled || Game.IsGameOver)
+                    return;
+                RunTriggers(action, TriggerTiming.After);
+            }
+            finally
+            {
+                _actionsInProgress.Remove(action);
+            }
         }
 
         private IEnumerable<ITrigger> AllTriggers()
