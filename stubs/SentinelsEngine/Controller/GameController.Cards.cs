@@ -424,7 +424,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             storedResults?.Add(reveal);
             Do(reveal, () =>
             {
-                while (reveal.MatchingCards.Count < numberOfMatches && location.HasCards)
+                while (reveal.MatchingCards.Count < numberOfMatches && (location.IsDeck ? TopCardOfDeck(location) : location.TopCard) != null)
                 {
                     Card top = location.TopCard;
                     Relocate(top, location.OwnerTurnTaker.Revealed, false, false);
