@@ -15,7 +15,7 @@ namespace RalvoLia.LaNocturna
         public override void AddTriggers()
         {
             // Increase damage dealt by La Nocturna and her manifestations by 1.
-            AddIncreaseDamageTrigger((DealDamageAction dd) => dd.DamageSource.IsSameCard(base.CharacterCard) || dd.DamageSource.Card.IsManifestation, 1);
+            AddIncreaseDamageTrigger((DealDamageAction dd) => dd.DamageSource.IsSameCard(base.CharacterCard) || dd.DamageSource.Card != null && dd.DamageSource.Card.IsManifestation, 1);
 
             // Reduce damage dealt to La Nocturna by 1 unless it is radiant damage.
             AddReduceDamageTrigger((DealDamageAction dd) => dd.DamageType != DamageType.Radiant, (DealDamageAction dd) => 1, (Card c) => c == CharacterCard);
