@@ -77,15 +77,18 @@ namespace RalvoLia.Tests
             Assert.True(veil.IsInPlay);
             // The game start shuffled her deck once; a Veil taken from the deck shuffles it again.
             Assert.Equal(veilInDeck ? 3 : 2, play.Log.Split(new[] { "La Nocturna's deck is shuffled." }, System.StringSplitOptions.None).Length);
-            // She countered Zywen once this turn, and only once.
+            // She countered Zywen for 2 (+1, the Veil is back), and only once this turn.
+            Assert.Equal(17, zywen.HitPoints);
+            Deal(play, zywen, nocturna, 3, DamageType.Radiant);
             Assert.Equal(17, zywen.HitPoints);
 
             // On her back side damage to her is reduced by 1 more; radiant gets past the Veil only.
+            Assert.Equal(28, nocturna.HitPoints);
             Card testman = play.Card("Testman");
             Deal(play, testman, nocturna, 3, DamageType.Melee);
-            Assert.Equal(29, nocturna.HitPoints);
-            Deal(play, testman, nocturna, 3, DamageType.Radiant);
             Assert.Equal(27, nocturna.HitPoints);
+            Deal(play, testman, nocturna, 3, DamageType.Radiant);
+            Assert.Equal(25, nocturna.HitPoints);
 
             Deal(play, testman, nocturna, 40, DamageType.Radiant);
             Assert.True(play.Game.Game.IsGameOver);
