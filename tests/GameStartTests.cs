@@ -58,5 +58,17 @@ namespace RalvoLia.Tests
             Assert.Contains(plays, e => e.CardPlayed.Owner == villain && e.CardPlayed.NativeDeck == villain.Deck);
             Assert.Contains(plays, e => e.CardPlayed.IsEnvironment);
         }
+
+        [Fact]
+        public void AHeroIncapacitatedInTheirPlayPhaseSkipsToTheirEndOfTurn()
+        {
+            var play = new Play("RalvoLia.LaNocturna", "RalvoLia.Zywen", "RalvoLia.Testman", "RalvoLia.AlesiaCircus").Start().GoTo("Zywen", Phase.PlayCard);
+            Card zywen = play.Card("Zywen");
+            play.Game.ExhaustCoroutine(play.Game.DealDamageToTarget(new DamageSource(play.Game, play.Card("La Nocturna")), zywen, 30, DamageType.Melee));
+            Assert.True(zywen.IsIncapacitated);
+            play.Game.NextPhase();
+            Assert.Equal("Testman", play.Game.ActiveTurnTaker.Name);
+            Assert.Equal(Phase.PlayCard, play.Game.ActiveTurnPhase.Phase);
+        }
     }
 }

@@ -85,6 +85,9 @@ namespace Handelabra.Sentinels.Engine.Controller
         private void AdvanceOnePhase()
         {
             _phaseIndex++;
+            // A hero incapacitated during their turn plays, uses powers and draws no more this turn.
+            while (_phaseIndex < _phases.Count - 1 && TurnTakerInTurn.IsIncapacitated && _phases[_phaseIndex] != Phase.UseIncapacitatedAbility)
+                _phaseIndex++;
             if (_phaseIndex >= _phases.Count)
             {
                 _turnTakerIndex = (_turnTakerIndex + 1) % Game.TurnTakers.Count;
