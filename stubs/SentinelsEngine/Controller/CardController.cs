@@ -454,7 +454,6 @@ namespace Handelabra.Sentinels.Engine.Controller
         public IEnumerator UsePowerOnOtherCard(Card card, int index = 0, bool showMessage = false)
             => GameController.UsePowerOnCard(DecisionMaker, card, index, GetCardSource());
 
-        public IEnumerator ActivateAbilityOnCard(ActivatableAbility ability) => GameController.ActivateAbility(ability, GetCardSource());
     }
 
     public class HeroCharacterCardController : CardController

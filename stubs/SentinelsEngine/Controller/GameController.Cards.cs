@@ -283,7 +283,6 @@ namespace Handelabra.Sentinels.Engine.Controller
                 ExhaustCoroutine(GameOver(EndingResult.HeroesDestroyedDefeat, "All the heroes are incapacitated. The heroes have lost.", cardSource: cardSource));
         }
 
-        internal IEnumerator WhenDestroyedResponse(DestroyCardAction destroy, Func<DestroyCardAction, IEnumerator> response) => response(destroy);
 
         // ---- Flipping and switching ----
         public IEnumerator FlipCard(CardController cardController, bool treatAsPlayed = false, bool treatAsPutIntoPlay = false, GameAction actionSource = null, List<IDecision> decisionSources = null, CardSource cardSource = null, bool allowBackToFront = true)

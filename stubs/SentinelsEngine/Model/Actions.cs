@@ -23,7 +23,6 @@ namespace Handelabra.Sentinels.Engine.Model
     public class DealDamageAction : GameAction
     {
         private readonly Func<Card, int?> _amountFunction;
-        internal List<Card> IncreasedBy = new List<Card>();
 
         public DealDamageAction(CardSource cardSource, DamageSource damageSource, Card target, int amount, DamageType damageType, bool isIrreducible = false, bool? isCounterDamage = null, Card originalTarget = null, Func<DealDamageAction, IEnumerable<Card>> targetsAllowed = null, bool ignoreBattleZone = false)
             : base(cardSource)
@@ -61,7 +60,6 @@ namespace Handelabra.Sentinels.Engine.Model
         internal bool Dealt { get; set; }
         // Damage is dealt when it is neither cancelled nor prevented and is above 0; this reads the same before and after the damage.
         public bool DidDealDamage => !IsCancelled && !IsPrevented && Amount > 0 && (Dealt || !Performed);
-        public int FinalAmount => DidDealDamage ? Amount : 0;
 
         internal DealDamageAction CopyFor(Card target, CardSource cardSource)
         {
@@ -145,7 +143,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public bool IsDiscard { get; internal set; }
         internal bool FlipFaceDown { get; set; }
         internal BulkMoveCardsAction BulkMove { get; set; }
-        public bool WasCardMoved => IsSuccessful;
     }
 
     public class DiscardCardAction : MoveCardAction
@@ -157,7 +154,6 @@ namespace Handelabra.Sentinels.Engine.Model
         }
 
         public HeroTurnTakerController HeroTurnTakerController { get; }
-        public Card CardToDiscard => CardToMove;
     }
 
     public class BulkMoveCardsAction : GameAction
@@ -199,7 +195,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public DealDamageAction DealDamageAction { get; }
         public TurnTakerController ResponsibleTurnTakerController { get; }
         public bool WasCardDestroyed { get; internal set; }
-        public Location PostDestroyDestination { get; internal set; }
     }
 
     public class UsePowerAction : GameAction
@@ -280,7 +275,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public Location SearchLocation { get; }
         public List<Card> RevealedCards { get; } = new List<Card>();
         public List<Card> MatchingCards { get; } = new List<Card>();
-        public List<Card> NonMatchingCards => RevealedCards.Where(c => !MatchingCards.Contains(c)).ToList();
         public bool FoundMatchingCards => MatchingCards.Count > 0;
     }
 

@@ -64,7 +64,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public bool IsIncapacitatedOrOutOfGame => IsIncapacitated || IsOutOfGame;
         public bool IsOffToTheSide => Location != null && Location.Name == LocationName.OffToTheSide;
         public bool IsInTrash => Location != null && Location.IsTrash;
-        public bool IsInHand => Location != null && Location.IsHand;
         public bool IsInDeck => Location != null && Location.IsDeck;
         public bool IsUnderCard => Location != null && Location.Name == LocationName.UnderCard;
         public bool IsInPlay => Location != null && Location.IsInPlay;

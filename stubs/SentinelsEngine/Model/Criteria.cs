@@ -105,7 +105,6 @@ namespace Handelabra.Sentinels.Engine.Model
 
         public Card Card { get; }
         public TurnTaker TurnTaker { get; }
-        public bool IsCard => Card != null;
         public bool IsHero => TurnTaker != null && TurnTaker.IsHero;
         public bool IsVillain => TurnTaker != null && TurnTaker.IsVillain;
         public bool IsEnvironment => TurnTaker != null && TurnTaker.IsEnvironment;

@@ -90,7 +90,6 @@ namespace Handelabra.Sentinels.Engine.Model
             _entries.Add(entry);
         }
 
-        public IEnumerable<JournalEntry> Entries => _entries.ToList();
         public IEnumerable<T> QueryJournalEntries<T>(Func<T, bool> criteria = null) where T : JournalEntry => _entries.OfType<T>().Where(e => criteria == null || criteria(e)).ToList();
         private IEnumerable<T> ThisTurn<T>() where T : JournalEntry => QueryJournalEntries<T>(e => e.TurnIndex == _game.TurnIndex);
 

@@ -30,7 +30,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public bool HasCards => _cards.Count > 0;
         public int NumberOfCards => _cards.Count;
         public Card TopCard => _cards.FirstOrDefault();
-        public Card BottomCard => _cards.LastOrDefault();
         public IEnumerable<Card> GetTopCards(int number) => _cards.Take(number).ToList();
 
         public bool IsSubDeck => Name == LocationName.Deck && Identifier != null;
@@ -38,7 +37,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public bool IsTrash => Name == LocationName.Trash;
         public bool IsHand => Name == LocationName.Hand;
         public bool IsPlayArea => Name == LocationName.PlayArea;
-        public bool IsRevealed => Name == LocationName.Revealed;
         public bool IsHero => OwnerTurnTaker.IsHero;
         public bool IsVillain => OwnerTurnTaker.IsVillain;
         public bool IsEnvironment => OwnerTurnTaker.IsEnvironment;
@@ -142,22 +140,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public bool IsIncapacitated => IsHero && AllCards.Any(c => c.IsCharacter && c.IsInPlay) && !AllCards.Any(c => c.IsCharacter && c.IsInPlay && c.HitPoints.HasValue && !c.IsIncapacitated) && AllCards.Any(c => c.IsIncapacitated && c.IsInPlay);
         public bool IsIncapacitatedOrOutOfGame => IsIncapacitated;
 
-        public IEnumerable<Location> AllLocations
-        {
-            get
-            {
-                var list = new List<Location> { Deck, Trash, PlayArea, Revealed, OutOfGame, OffToTheSide };
-                if (this is HeroTurnTaker hero)
-                    list.Add(hero.Hand);
-                foreach (Location sub in SubDecks)
-                {
-                    list.Add(sub);
-                    list.Add(sub.Trash);
-                }
-                return list;
-            }
-        }
-
         public Card FindCard(string identifier, bool realCardsOnly = true) => AllCards.FirstOrDefault(c => c.Identifier == identifier);
         public Location FindSubDeck(string identifier) => SubDecks.FirstOrDefault(l => l.Identifier == identifier);
         public Card GetCardByIdentifier(string identifier) => FindCard(identifier);
@@ -221,7 +203,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public int ActionsLeft => Math.Max(0, PhaseActionCount - ActionsTaken);
         public bool IsPlayCard => Phase == Phase.PlayCard;
         public bool IsUsePower => Phase == Phase.UsePower;
-        public bool IsDrawCard => Phase == Phase.DrawCard;
         public bool IsStart => Phase == Phase.Start;
         public bool IsEnd => Phase == Phase.End;
         public override string ToString() => TurnTaker.Name + ": " + Phase;
