@@ -123,15 +123,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             => AddTrigger<DealDamageAction>(dd => dd.Target == Card && criteria(dd), dd => GameController.ImmuneToDamage(dd, GetCardSource()), TriggerType.ImmuneToDamage, TriggerTiming.Before);
 
         public ITrigger AddPreventDamageTrigger(Func<DealDamageAction, bool> criteria, Func<DealDamageAction, IEnumerator> followUpResponse = null, IEnumerable<TriggerType> followUpTriggerTypes = null, bool isPreventEffect = false)
-            => AddTrigger<DealDamageAction>(criteria, dd => PreventThenFollowUp(dd, followUpResponse), TriggerType.PreventDamage, TriggerTiming.Before);
-
-        private IEnumerator PreventThenFollowUp(DealDamageAction dd, Func<DealDamageAction, IEnumerator> followUp)
-        {
-            GameController.ExhaustCoroutine(CancelAction(dd, isPreventEffect: true));
-            if (followUp != null)
-                GameController.ExhaustCoroutine(followUp(dd));
-            yield break;
-        }
+            => AddTrigger<DealDamageAction>(criteria, dd => CancelAction(dd, isPreventEffect: true), TriggerType.PreventDamage, TriggerTiming.Before);
 
         public ITrigger AddRedirectDamageTrigger(Func<DealDamageAction, bool> criteria, Func<Card> newTarget)
             => AddTrigger<DealDamageAction>(dd => dd.IsRedirectable && criteria(dd) && newTarget() != null && newTarget() != dd.Target, dd => GameController.RedirectDamage(dd, newTarget(), false, GetCardSource()), TriggerType.RedirectDamage, TriggerTiming.Before);
@@ -157,8 +149,6 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             if (targetType == TargetType.HighestHP)
                 return DealDamageToHighestHP(source, 1, targetCriteria, c => amount, damageType, isIrreducible, optional, null, numberOfTargets);
-            if (targetType == TargetType.LowestHP)
-                return DealDamageToLowestHP(source, 1, targetCriteria, c => amount, damageType, isIrreducible, optional, null, numberOfTargets);
             return DealDamage(source, targetCriteria, amount, damageType, isIrreducible, optional);
         }
 

@@ -564,7 +564,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             statusEffect.CreatedTurnIndex = Game.TurnIndex ?? 0;
             if (statusEffect.CardSource == null)
                 statusEffect.CardSource = cardSource?.Card;
-            StatusEffectControllers.Add(statusEffect);
+            ActiveStatusEffects.Add(statusEffect);
             if (statusEffect is MakeTargetStatusEffect makeTarget)
                 foreach (Card card in Game.AllCards.Where(c => c.IsInPlay && !c.IsTarget && makeTarget.CardsToMakeTargets.Matches(c)))
                 {
@@ -577,13 +577,13 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         internal void ExpireStatusEffects(Func<StatusEffect, bool> criteria)
         {
-            foreach (StatusEffect effect in StatusEffectControllers.Where(criteria).ToList())
+            foreach (StatusEffect effect in ActiveStatusEffects.Where(criteria).ToList())
                 RemoveStatusEffect(effect);
         }
 
         private void RemoveStatusEffect(StatusEffect effect)
         {
-            StatusEffectControllers.Remove(effect);
+            ActiveStatusEffects.Remove(effect);
             _statusEffectTriggers.Remove(effect);
             foreach (Card card in Game.AllCards.Where(c => c.MadeTargetBy == effect))
             {

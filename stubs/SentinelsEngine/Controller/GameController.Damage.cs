@@ -110,7 +110,7 @@ namespace Handelabra.Sentinels.Engine.Controller
             var tied = targets.Where(c => c.HitPoints == value).ToList();
             if (tied.Count == 1)
                 return tied[0];
-            var decision = new SelectCardDecision(this, null, highest ? SelectionType.DealDamage : SelectionType.DealDamage, tied, false, cardSource);
+            var decision = new SelectCardDecision(this, null, SelectionType.DealDamage, tied, false, cardSource);
             Decide(decision);
             return decision.SelectedCard;
         }

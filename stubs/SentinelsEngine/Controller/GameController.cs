@@ -17,7 +17,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         private readonly List<Tuple<CardController, Func<GameAction, bool>>> _inhibitorExceptions = new List<Tuple<CardController, Func<GameAction, bool>>>();
         private readonly List<GameAction> _actionsInProgress = new List<GameAction>();
         internal readonly List<ITrigger> Triggers = new List<ITrigger>();
-        internal readonly List<StatusEffect> StatusEffectControllers = new List<StatusEffect>();
+        internal readonly List<StatusEffect> ActiveStatusEffects = new List<StatusEffect>();
         public List<TurnTakerController> TurnTakerControllers { get; } = new List<TurnTakerController>();
 
         // Makes a game from deck identifiers such as "RalvoLia.Zywen" or "RalvoLia.Escarlata:VELRIVEX_EscarlataInkblotCharacter";
@@ -52,7 +52,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         public TurnTaker ActiveTurnTaker => Game.ActiveTurnTaker;
         public TurnPhase ActiveTurnPhase => Game.ActiveTurnPhase;
         public TurnTakerController ActiveTurnTakerController => ActiveTurnTaker == null ? null : FindTurnTakerController(ActiveTurnTaker);
-        public IEnumerable<StatusEffect> StatusEffects => StatusEffectControllers.ToList();
+        public IEnumerable<StatusEffect> StatusEffects => ActiveStatusEffects.ToList();
 
         internal void Say(string text) => Output?.Invoke(text);
 
@@ -172,7 +172,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             foreach (ITrigger t in Triggers.ToList())
                 yield return t;
-            foreach (StatusEffect e in StatusEffectControllers.ToList())
+            foreach (StatusEffect e in ActiveStatusEffects.ToList())
             {
                 if (!_statusEffectTriggers.TryGetValue(e, out StatusEffectTrigger t))
                     _statusEffectTriggers[e] = t = new StatusEffectTrigger(this, e);
@@ -257,8 +257,6 @@ namespace Handelabra.Sentinels.Engine.Controller
             yield break;
         }
 
-        public IEnumerator CancelAction(DestroyCardAction action, bool isPreventEffect = false, CardSource cardSource = null) => CancelAction((GameAction)action, true, true, null, isPreventEffect, cardSource);
-        public IEnumerator CancelAction(DealDamageAction action, bool isPreventEffect = false, CardSource cardSource = null) => CancelAction((GameAction)action, true, true, null, isPreventEffect, cardSource);
 
         private static string Describe(GameAction action)
         {

@@ -61,7 +61,7 @@ namespace Handelabra.Sentinels.Engine.Controller
         public CardController CardController => Effect.CardSource != null ? _gameController.FindCardController(Effect.CardSource) : null;
         public bool IsStartOfGame => false;
         public bool IsOutOfPlay => true;
-        public bool IsActive => _gameController.StatusEffectControllers.Contains(Effect);
+        public bool IsActive => _gameController.ActiveStatusEffects.Contains(Effect);
 
         public TriggerType[] Types
         {

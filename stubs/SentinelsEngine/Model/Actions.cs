@@ -301,16 +301,4 @@ namespace Handelabra.Sentinels.Engine.Model
         public string Message { get; }
         public Priority Priority { get; }
     }
-
-    public class GameOverAction : GameAction
-    {
-        internal GameOverAction(CardSource cardSource, EndingResult result, string message) : base(cardSource)
-        {
-            EndingResult = result;
-            Message = message;
-        }
-
-        public EndingResult EndingResult { get; }
-        public string Message { get; }
-    }
 }

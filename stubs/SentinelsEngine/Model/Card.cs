@@ -31,7 +31,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public string SharedIdentifier => Definition.SharedIdentifier;
         public string Title => IsFlipped && !IsCharacter && Definition.FlippedTitle != null ? Definition.FlippedTitle : Definition.Title;
         public IEnumerable<string> Keywords => Definition.Keywords ?? new List<string>();
-        public IEnumerable<string> Body => Definition.Body ?? new List<string>();
         public TurnTaker Owner { get; }
         public Location Location { get; internal set; }
         public Location NativeDeck { get; }

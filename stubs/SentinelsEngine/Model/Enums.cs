@@ -39,7 +39,7 @@ namespace Handelabra.Sentinels.Engine.Model
 
     public enum CardControllerListType { IncreasePhaseActionCount, MakesIndestructible, ModifiesAnything }
 
-    public enum TargetType { All, HighestHP, LowestHP }
+    public enum TargetType { All, HighestHP }
 
     public enum LocationName { Deck, Trash, Hand, PlayArea, Revealed, OutOfGame, OffToTheSide, UnderCard, NextToCard }
 

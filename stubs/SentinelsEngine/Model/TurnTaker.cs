@@ -130,14 +130,10 @@ namespace Handelabra.Sentinels.Engine.Model
         // The character cards this turn taker has in play.
         public IEnumerable<Card> CharacterCards => AllCards.Where(c => c.IsCharacter && c.IsInPlay).ToList();
 
-        // The character card in play: a target if there is one, else an incapacitated or non-target one.
-        public Card CharacterCard =>
-            CharacterCards.FirstOrDefault(c => c.HitPoints.HasValue && !c.IsIncapacitated)
-            ?? CharacterCards.FirstOrDefault(c => c.MaximumHitPoints.HasValue || c.IsIncapacitated)
-            ?? CharacterCards.FirstOrDefault()
-            ?? AllCards.FirstOrDefault(c => c.IsCharacter);
+        // The character card in play: an active one if there is one, else an incapacitated one.
+        public Card CharacterCard => CharacterCards.FirstOrDefault(c => !c.IsIncapacitated) ?? CharacterCards.FirstOrDefault() ?? AllCards.FirstOrDefault(c => c.IsCharacter);
 
-        public bool IsIncapacitated => IsHero && AllCards.Any(c => c.IsCharacter && c.IsInPlay) && !AllCards.Any(c => c.IsCharacter && c.IsInPlay && c.HitPoints.HasValue && !c.IsIncapacitated) && AllCards.Any(c => c.IsIncapacitated && c.IsInPlay);
+        public bool IsIncapacitated => IsHero && CharacterCards.Any(c => c.IsIncapacitated) && !CharacterCards.Any(c => c.IsTarget);
         public bool IsIncapacitatedOrOutOfGame => IsIncapacitated;
 
         public Card FindCard(string identifier, bool realCardsOnly = true) => AllCards.FirstOrDefault(c => c.Identifier == identifier);
