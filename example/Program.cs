@@ -104,7 +104,8 @@ namespace RalvoLia.Example
                             index = n;
                             rest = string.Join(" ", words.Skip(1).Take(words.Length - 2));
                         }
-                        Card card = FindCard(rest, _game.Game.AllCards.Where(c => c.IsInPlayAndHasGameText));
+                        // Of the cards of that name, one whose power n can still be used this turn comes first.
+                        Card card = FindCard(rest, _game.Game.AllCards.Where(c => c.IsInPlayAndHasGameText).OrderBy(c => _game.PowersOn(c).ElementAtOrDefault(index) is Power p && !_game.WasUsedThisTurn(p) ? 0 : 1));
                         if (card != null)
                             _game.UsePowerInPhase(card, index);
                         break;

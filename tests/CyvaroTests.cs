@@ -254,5 +254,18 @@ namespace RalvoLia.Tests
             Assert.Contains(played, top.Skip(1));
             Assert.Matches("Cyvaro plays the (first|second|third) card from the top of Zywen's deck!", p.Log);
         }
+
+        [Fact]
+        public void GaryInTheTrashLetsNoOneDrawUntilAReligaliaCardBringsHimBack()
+        {
+            Play p = Start();
+            Card gary = Put(p, "Gary the Snake");
+            Put(p, "Jumper");
+            Answer(p, () => p.Game.DestroyCard(null, gary));
+            p.Do("next").Do("power Jumper");
+            Assert.DoesNotContain("Gary the Snake allows", p.Log);
+            Put(p, "Tank Top");
+            Assert.True(gary.IsInPlay);
+        }
     }
 }

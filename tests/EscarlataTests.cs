@@ -184,5 +184,17 @@ namespace RalvoLia.Tests
             Assert.True(p.Card("Shadow Rush").IsInTrash);
             Assert.Equal(hp - 1, zywen.HitPoints);
         }
+
+        [Fact]
+        public void SingeAwayStartsNoIrreducibleEffectOnATargetItDestroyed()
+        {
+            Play p = Game().GoTo("Escarlata", Phase.PlayCard);
+            Card hand = p.InPlay("Shadow Hand").First();
+            p.Game.ExhaustCoroutine(p.Game.DealDamageToTarget(new DamageSource(p.Game, Esc(p).CharacterCard), hand, 3, DamageType.Fire));
+            Fetch(p, "Singe Away");
+            p.Do("play Escarlata Singe Away", Target(p, hand), "no");
+            Assert.False(hand.IsInPlay);
+            Assert.DoesNotContain(p.Game.StatusEffects, e => e is MakeDamageIrreducibleStatusEffect);
+        }
     }
 }

@@ -242,5 +242,21 @@ namespace RalvoLia.Tests
             Assert.Equal(hands - 3 - 3, play.InPlay("Shadow Hand").Sum(c => c.HitPoints.Value));
             Assert.Empty(play.InPlay("Lightning Imbued Orb"));
         }
+
+        [Fact]
+        public void AnOrbWorksFromTheDamageThatFiredItEachTime()
+        {
+            var play = Game();
+            Card nocturna = play.TurnTaker("La Nocturna").CharacterCard;
+            Hand(play, GD, "Lightning Imbued Orb");
+            play.GoTo(GD, Phase.PlayCard).Do("play Gold Dragon Lightning Imbued Orb").GoTo(GD, Phase.UsePower).Do("power Gold Dragon");
+            NextTurn(play, Phase.UsePower);
+            Do(play, "power Gold Dragon (Dragon Form)", "La Nocturna", "yes", "no");
+            NextTurn(play, Phase.UsePower);
+            int hp = nocturna.HitPoints.Value;
+            Do(play, "power Gold Dragon (Dragon Form)", "Shadow Hand", "yes", "yes", "La Nocturna");
+            Assert.Empty(play.InPlay("Lightning Imbued Orb"));
+            Assert.Equal(hp - 2, nocturna.HitPoints);
+        }
     }
 }

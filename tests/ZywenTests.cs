@@ -193,5 +193,27 @@ namespace RalvoLia.Tests
             Assert.Contains(p.Game.Game.Journal.DealDamageEntriesThisTurn(), e => e.SourceCard == testman && e.TargetCard == testman && e.DamageType == DamageType.Fire && e.Amount == 1);
             Assert.Equal(hp, testman.HitPoints);
         }
+
+        [Fact]
+        public void PowerTakesTheCopyWhosePowerIsStillUnused()
+        {
+            Play p = Start();
+            NextTurn(PlayCard(p, "Blood Goblet"));
+            NextTurn(PlayCard(p, "Blood Goblet"));
+            PlayCard(p, "The Veil's Blessing").Do("next").Do("power Blood Goblet").Do("power Blood Goblet");
+            Assert.Equal(1, p.Game.ActiveTurnPhase.ActionsLeft);
+        }
+
+        [Fact]
+        public void NoCardOfHersIsPlayedOnceTheTomeIncapacitatesHer()
+        {
+            Play p = Start("RalvoLia.Escarlata");
+            PlayCard(p, "Vampire's Tome").Do("next").Do("top Spirit Siphon");
+            p.Game.ExhaustCoroutine(p.Game.DealDamageToTarget(new DamageSource(p.Game, p.Card("La Nocturna")), Zywen(p), 18, DamageType.Psychic));
+            p.Do("power Vampire's Tome", "0");
+            Assert.True(Zywen(p).IsIncapacitated);
+            Assert.DoesNotContain("Spirit Siphon is put into play", p.Log);
+            Assert.All(p.TurnTaker("Zywen").GetCardsWhere(c => !c.IsCharacter), c => Assert.True(c.IsOutOfGame));
+        }
     }
 }

@@ -96,8 +96,7 @@ namespace RalvoLia.GoldDragon
 
         private IEnumerator DestroyOrbEffect(DealDamageAction dda)
         {
-            if (DamageThatTriggeredOrb == null)
-                DamageThatTriggeredOrb = dda;
+            DamageThatTriggeredOrb = dda;
             DestructionInProgress = true;
             Func<GameAction, IEnumerator> beforeDestroy = AddBeforeDestroyAction(PerformOrbDamageEffect);
             IEnumerator destroyCoroutine = GameController.DestroyCard(DecisionMaker, Card, true, null, null, null, null, null, null, null, null, GetCardSource());

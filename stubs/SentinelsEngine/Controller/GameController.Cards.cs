@@ -23,7 +23,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         private void RemoveCardTriggers(CardController cc)
         {
-            foreach (ITrigger t in Triggers.Where(t => t.CardController == cc && !t.IsStartOfGame && !t.IsOutOfPlay).ToList())
+            foreach (ITrigger t in Triggers.Where(t => t.CardController == cc && !t.IsStartOfGame).ToList())
                 Triggers.Remove(t);
             cc.SideTriggers.Clear();
             cc.TemporaryTriggers.Clear();
@@ -154,6 +154,12 @@ namespace Handelabra.Sentinels.Engine.Controller
         {
             if (card == null || card.IsInPlay || Game.IsGameOver)
                 return null;
+            if (card.Owner.IsIncapacitated)
+            {
+                // An incapacitated hero's cards are out of the game and are not played.
+                MoveOutOfGame(card, cardSource);
+                return null;
+            }
             if (optional && !AskYesNo(taker?.ToHero(), SelectionType.PlayCard, card, cardSource))
                 return null;
             CardController cc = FindCardController(card);
@@ -559,7 +565,8 @@ namespace Handelabra.Sentinels.Engine.Controller
         // ---- Status effects ----
         public IEnumerator AddStatusEffect(StatusEffect statusEffect, bool showMessage = true, CardSource cardSource = null)
         {
-            if (Game.IsGameOver)
+            // An effect that ends when a card leaves play is not started for a card already out of play.
+            if (Game.IsGameOver || statusEffect.CardsThatEndItWhenTheyLeavePlay().Any(c => !c.IsInPlay))
                 yield break;
             statusEffect.CreatedTurnIndex = Game.TurnIndex ?? 0;
             if (statusEffect.CardSource == null)

@@ -181,7 +181,7 @@ namespace Handelabra.Sentinels.Engine.Controller
 
         private static bool SamePower(Power a, Power b) => a.CardController == b.CardController && a.Index == b.Index;
 
-        private bool WasUsedThisTurn(Power power) => _powersUsedThisTurn.Contains(Tuple.Create(power.CardController.Card, power.Index));
+        public bool WasUsedThisTurn(Power power) => _powersUsedThisTurn.Contains(Tuple.Create(power.CardController.Card, power.Index));
 
         public IEnumerable<Power> GetUsablePowersThisTurn(HeroTurnTakerController hero, bool x1 = false, bool x2 = false, bool x3 = false, bool x4 = false)
         {
