@@ -42,7 +42,6 @@ namespace Handelabra.Sentinels.Engine.Model
         public int? Hitpoints;
         public bool Character;
         public string SharedIdentifier;
-        public List<string> Body;
         public List<string> Powers;
         public List<string> IncapacitatedAbilities;
         public List<AbilityDefinition> ActivatableAbilities;
@@ -60,7 +59,6 @@ namespace Handelabra.Sentinels.Engine.Model
             Hitpoints = promo.Hitpoints ?? Hitpoints,
             Character = Character,
             SharedIdentifier = promo.SharedIdentifier ?? SharedIdentifier,
-            Body = promo.Body ?? Body,
             Powers = promo.Powers ?? Powers,
             IncapacitatedAbilities = promo.IncapacitatedAbilities ?? IncapacitatedAbilities,
             ActivatableAbilities = promo.ActivatableAbilities ?? ActivatableAbilities,
