@@ -13,7 +13,6 @@ namespace Handelabra.Sentinels.Engine.Controller
         TriggerType[] Types { get; }
         TriggerTiming Timing { get; }
         bool IsStartOfGame { get; }
-        bool IsOutOfPlay { get; }
         bool IsActive { get; }
         bool Matches(GameAction action);
         IEnumerator Respond(GameAction action);
@@ -60,7 +59,6 @@ namespace Handelabra.Sentinels.Engine.Controller
         internal StatusEffect Effect { get; }
         public CardController CardController => Effect.CardSource != null ? _gameController.FindCardController(Effect.CardSource) : null;
         public bool IsStartOfGame => false;
-        public bool IsOutOfPlay => true;
         public bool IsActive => _gameController.ActiveStatusEffects.Contains(Effect);
 
         public TriggerType[] Types
