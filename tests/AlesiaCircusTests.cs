@@ -142,6 +142,21 @@ namespace RalvoLia.Tests
         }
 
         [Fact]
+        public void DartThrowingGivesTheTicketToTheHeroWhoDealtTheThirdDamageEvenWhenAnEnvironmentCardMadeThem()
+        {
+            var play = new Play(Decks).Start();
+            play.Do("top VELRIVEX_DartThrowing");
+            GoTo(play, 2, "Zywen", Phase.PlayCard);
+            GameController game = play.Game;
+            Card zywen = play.Card("Zywen"), villain = play.Card("La Nocturna");
+            game.ExhaustCoroutine(game.DealDamageToTarget(new DamageSource(game, zywen), villain, 3, DamageType.Melee));
+            game.ExhaustCoroutine(game.DealDamageToTarget(new DamageSource(game, zywen), villain, 3, DamageType.Melee));
+            CardSource guessingGame = game.FindCardController(play.Card("Guessing Game")).GetCardSource();
+            game.ExhaustCoroutine(game.DealDamageToTarget(new DamageSource(game, zywen), zywen, 2, DamageType.Sonic, cardSource: guessingGame));
+            Assert.Contains("Zywen earned a ticket!", play.Log);
+        }
+
+        [Fact]
         public void PunchingMachineBecomesATicketWhenAHeroTargetWouldDestroyIt()
         {
             var play = new Play(Decks).Start();

@@ -67,6 +67,7 @@ namespace RalvoLia.Tests
             Assert.Equal(deck, zywen.Deck.NumberOfCards);
             Assert.Empty(zywen.Revealed.Cards);
             Assert.Contains("Zywen's deck is shuffled.", p.Log);
+            Assert.Contains("Zywen: MoveCard (Cargo Pants) -> Zywen's hand", p.Log);
         }
 
         [Fact]

@@ -91,6 +91,7 @@ namespace RalvoLia
 					{
 						selectedCard = selectCardDecision.SelectedCard;
 						revealed.MatchingCards.Remove(selectedCard);
+						revealed.RevealedCards.RemoveAll((Card c) => storedResults.Any((SelectCardDecision d) => d.SelectedCard == c));
 					}
 					else
 					{
@@ -114,7 +115,7 @@ namespace RalvoLia
 
                     if (selectedCard != null)
                     {
-	                    IEnumerator moveRoutine = cc.GameController.SelectLocationAndMoveCard(cc.HeroTurnTakerController, selectedCard, destinations, true, cardSource: cc.GetCardSource());
+	                    IEnumerator moveRoutine = cc.GameController.SelectLocationAndMoveCard(hero, selectedCard, destinations, isPutIntoPlay, cardSource: cc.GetCardSource());
 	                    if (cc.UseUnityCoroutines)
 	                    {
 		                    yield return cc.GameController.StartCoroutine(moveRoutine);

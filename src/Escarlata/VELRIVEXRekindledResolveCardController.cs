@@ -38,7 +38,7 @@ namespace RalvoLia.Escarlata
             }
 
             List<DiscardCardAction> discardForPassionText = new List<DiscardCardAction>();
-            IEnumerator selectAndDiscard = GameController.SelectAndDiscardCard(this.DecisionMaker, true, null, discardForPassionText, SelectionType.DiscardCardToStopPlayTarget, null, null, false, null, GetCardSource());
+            IEnumerator selectAndDiscard = GameController.SelectAndDiscardCard(this.DecisionMaker, true, null, discardForPassionText, SelectionType.DiscardCard, null, null, false, null, GetCardSource());
             if (UseUnityCoroutines)
             {
                 yield return GameController.StartCoroutine(selectAndDiscard);

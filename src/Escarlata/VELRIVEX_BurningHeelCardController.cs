@@ -90,7 +90,7 @@ namespace RalvoLia.Escarlata
             }
 
             List<DiscardCardAction> discardForPassionText = new List<DiscardCardAction>();
-            IEnumerator selectAndDiscard = GameController.SelectAndDiscardCard(DecisionMaker, true, null, discardForPassionText, SelectionType.DiscardCardDestroyOngoing,
+            IEnumerator selectAndDiscard = GameController.SelectAndDiscardCard(DecisionMaker, true, null, discardForPassionText, SelectionType.DiscardCard,
                 null, null, false, null, GetCardSource());
             if (UseUnityCoroutines)
             {

@@ -90,7 +90,7 @@ namespace RalvoLia.LaNocturna
             }
             else
             {
-                AddReduceDamageTrigger((Card c) => c == Card, 1);
+                AddSideTrigger(AddReduceDamageTrigger((Card c) => c == Card, 1));
             }
         }
 

@@ -101,6 +101,7 @@ namespace RalvoLia
 
                         // Remove the selected card from the list of matching cards.
                         revealed.MatchingCards.Remove(selectedCard);
+                        revealed.RevealedCards.RemoveAll((Card c) => storedResults.Any((SelectCardDecision d) => d.SelectedCard == c));
                     }
                     else
                     {
@@ -129,7 +130,7 @@ namespace RalvoLia
 
                     if (selectedCard != null)
                     {
-                        IEnumerator selectLocationAndMoveCoroutine = this.GameController.SelectLocationAndMoveCard(this.HeroTurnTakerController, selectedCard, destinations, true, true, null, null, null, false, false, null, false, base.GetCardSource(null));
+                        IEnumerator selectLocationAndMoveCoroutine = this.GameController.SelectLocationAndMoveCard(hero, selectedCard, destinations, isPutIntoPlay, true, null, null, null, false, false, null, false, base.GetCardSource(null));
                         if (base.UseUnityCoroutines)
                         {
                             yield return this.GameController.StartCoroutine(selectLocationAndMoveCoroutine);
@@ -158,7 +159,7 @@ namespace RalvoLia
                 // Shuffle the deck if the location was a deck
                 if (locationToRevealFrom.IsDeck)
                 {
-                    IEnumerator shuffleCoroutine = this.ShuffleDeck(this.DecisionMaker, this.TurnTaker.Deck, false, null);
+                    IEnumerator shuffleCoroutine = this.ShuffleDeck(this.DecisionMaker, locationToRevealFrom, false, null);
                     if (base.UseUnityCoroutines)
                     {
                         yield return this.GameController.StartCoroutine(shuffleCoroutine);

@@ -17,7 +17,7 @@ namespace RalvoLia.Electrogeist
 			IEnumerator recoverCard = EachPlayerMovesCards(
 				1,
 				1,
-				SelectionType.MoveCardOnDeckFaceDown,
+				SelectionType.MoveCardToHand,
 				new LinqCardCriteria(
 					c =>
 					GameController.IsEquipment(c) ||

@@ -35,7 +35,7 @@ namespace RalvoLia.GoldDragon
 				if (GameController.GetAllPowersForCardController(base.GameController.FindCardController(cardPlayed), null, false).Any<Power>())
 				{
 					List<YesNoCardDecision> yesNoResults = new List<YesNoCardDecision>();
-					IEnumerator promptForPower = base.GameController.MakeYesNoCardDecision(base.HeroTurnTakerController, SelectionType.RemoveStatusEffect, cardPlayed, null, yesNoResults, null, base.GetCardSource(null));
+					IEnumerator promptForPower = base.GameController.MakeYesNoCardDecision(base.HeroTurnTakerController, SelectionType.UsePower, cardPlayed, null, yesNoResults, null, base.GetCardSource(null));
 					if (base.UseUnityCoroutines)
 					{
 						yield return base.GameController.StartCoroutine(promptForPower);

@@ -23,15 +23,15 @@ namespace RalvoLia.AlesiaCircus
 
 		public override void AddTriggers()
 		{
-			AddTrigger<DealDamageAction>((DealDamageAction dda) => dda.DamageSource.Card != null && dda.DamageSource.Card.IsHeroCharacterCard && CountDamageInstances(dda.DamageSource.Card) == 3, (DealDamageAction dda) => EarnTicket(dda.CardSource.HeroTurnTakerController.HeroTurnTaker), TriggerType.GainTokens, TriggerTiming.After);
+			AddTrigger<DealDamageAction>((DealDamageAction dda) => dda.DamageSource.Card != null && dda.DamageSource.Card.IsHeroCharacterCard && CountDamageInstances(dda.DamageSource.Card) == 3, (DealDamageAction dda) => EarnTicket(dda.DamageSource.Card.Owner.ToHero()), TriggerType.GainTokens, TriggerTiming.After);
 		}
 
 		private IEnumerator CheckForTicket(DealDamageAction dda)
 		{
 			if (CountDamageInstances(dda.DamageSource.Card) == 3)
 			{
-				if (base.UseUnityCoroutines) yield return GameController.StartCoroutine(this.EarnTicket(dda.CardSource.HeroTurnTakerController.HeroTurnTaker));
-				else GameController.ExhaustCoroutine(this.EarnTicket(dda.CardSource.HeroTurnTakerController.HeroTurnTaker));
+				if (base.UseUnityCoroutines) yield return GameController.StartCoroutine(this.EarnTicket(dda.DamageSource.Card.Owner.ToHero()));
+				else GameController.ExhaustCoroutine(this.EarnTicket(dda.DamageSource.Card.Owner.ToHero()));
 			}
 		}
 

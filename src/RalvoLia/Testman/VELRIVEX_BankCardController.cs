@@ -25,7 +25,7 @@ namespace RalvoLia.Testman
             }
         }
 
-        protected override TriggerType[] TrickShotTriggerTypes => new TriggerType[] { TriggerType.GainHP };
+        protected override TriggerType[] TrickShotTriggerTypes => new TriggerType[] { TriggerType.DrawCard };
 
         protected override IEnumerator TrickShotBonusEffect(PlayCardAction arg)
         {

@@ -93,7 +93,7 @@ namespace RalvoLia.AlesiaCircus {
 			}
 		}
 		public override void AddTriggers() {
-			AddTrigger<PlayCardAction>((PlayCardAction pca) => pca.TurnTakerController.IsHero && CountCardsPlayedThisTurn(pca.ResponsibleTurnTaker) == 3, (PlayCardAction pca) => EarnTicket(pca.ResponsibleTurnTaker.ToHero()), TriggerType.Other, TriggerTiming.After);
+			AddTrigger<PlayCardAction>((PlayCardAction pca) => !pca.IsPutIntoPlay && pca.TurnTakerController.IsHero && CountCardsPlayedThisTurn(pca.ResponsibleTurnTaker) == 3, (PlayCardAction pca) => EarnTicket(pca.ResponsibleTurnTaker.ToHero()), TriggerType.Other, TriggerTiming.After);
 		}
 		private int CountCardsPlayedThisTurn(TurnTaker tt) {
 			return base.Journal.PlayCardEntriesThisTurn().Where((PlayCardJournalEntry pcje) => pcje.ResponsibleTurnTaker == tt && !pcje.IsPutIntoPlay).Count();

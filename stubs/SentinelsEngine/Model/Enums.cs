@@ -4,11 +4,11 @@ namespace Handelabra.Sentinels.Engine.Model
     public enum SelectionType
     {
         None, AddStatusEffect, CancelDamage, CannotDealDamage, CardToPutIntoPlay, CreateRedirectDamageStatusEffect, Custom,
-        CustomDamageModification, DamageType, DealDamage, DealDamageDirect, DestroyCard, DiscardCard, DiscardCardDestroyOngoing,
-        DiscardCardToStopPlayTarget, EarnTicket, HealTarget, HeroCharacterCard, HeroCharacterDealingDamage, HeroToPlayCard,
-        IncreaseDamage, MoveCard, MoveCardOnDeck, MoveCardOnDeckFaceDown, MoveCardToDrawPile, MoveCardToHand, MoveCardToHandFromDeck,
+        CustomDamageModification, DamageType, DealDamage, DealDamageDirect, DestroyCard, DiscardCard,
+        EarnTicket, HealTarget, HeroCharacterCard, HeroCharacterDealingDamage, HeroToPlayCard,
+        IncreaseDamage, MoveCard, MoveCardOnDeck, MoveCardToDrawPile, MoveCardToHand, MoveCardToHandFromDeck,
         MoveCardToShuffledPlayArea, OpenHeroCloseHero, PickRandomHero, PlayCard, PreventDamage, PutIntoHand, PutIntoPlay,
-        RedirectDamage, RedirectDamageTarget, ReduceDamageTaken, ReducedDamage, RemoveStatusEffect, RescueTarget, ReturnToHand,
+        RedirectDamage, RedirectDamageTarget, ReduceDamageTaken, ReducedDamage, RescueTarget, ReturnToHand,
         RevealAndDiscardCardDrawCardPower, RevealCardFromDeck, RevealCards, RevealCardsFromDeck, RevealOrShuffleDeck, SearchHerosDeck,
         SearchLocation, SelectCardToPlay, ShuffleDeckEnvironment, ShuffleDeckHero, ShuffleDeckVillain, TargetNonSelf,
         TurnTakerRevealCards, UseCard, UsePower, SelectFunction, SelectTurnTaker, DrawCard, DiscardCards, UseIncapacitatedAbility
@@ -17,8 +17,8 @@ namespace Handelabra.Sentinels.Engine.Model
     public enum TriggerType
     {
         AddStatusEffect, CancelAction, ChangeDamageSource, ChangeDamageType, CreateStatusEffect, DealDamage, DestroySelf,
-        DestroyTarget, DrawCard, GainHP, GainHeroTurnTakerUsePower, GainTicket, GainTokens, Hidden, HiddenLast, IncreaseDamage,
-        ModifyDamageAmount, ModifyPhaseActions, ModifyTokens, ModifyTokensBeingDrawn, MoveCard, Other, PlayCard, PreventDamage,
+        DestroyTarget, DrawCard, GainHP, IncreaseHPGain, GainHeroTurnTakerUsePower, GainTicket, GainTokens, Hidden, HiddenLast, IncreaseDamage,
+        ModifyDamageAmount, ModifyPhaseActions, ModifyTokens, MoveCard, Other, PlayCard, PreventDamage,
         PutIntoPlay, RedirectDamage, ReduceDamage, RemoveTokensFromPool, RevealCard, SearchTrash, WhenDestroyed, WouldBeDealtDamage,
         MakeDamageIrreducible, ImmuneToDamage, CounterDamage
     }

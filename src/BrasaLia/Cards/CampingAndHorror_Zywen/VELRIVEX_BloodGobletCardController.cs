@@ -15,8 +15,7 @@ namespace RalvoLia.Zywen
 	{
 		base.AddTrigger<GainHPAction>((GainHPAction gh) => gh.HpGainer == base.CharacterCard, (GainHPAction gh) => base.GameController.IncreaseHPGain(gh, 1, base.GetCardSource(null)), new TriggerType[]
 		{
-			TriggerType.ModifyTokensBeingDrawn,
-			TriggerType.ModifyTokens
+			TriggerType.IncreaseHPGain
 		}, TriggerTiming.Before, null, false, true, null, false, null, null, false, false);
 		base.AddTriggers();
 	}

@@ -21,7 +21,7 @@ namespace RalvoLia.GoldDragon
         }
         public override IEnumerable<Power> AskIfContributesPowersToCardController(CardController cardController)
         {
-            if (cardController.CharacterCard == DragonCharacterCard)
+            if (cardController.Card == DragonCharacterCard)
                 return new Power[]
                 {
                     new Power(HeroTurnTakerController, this , PowerDescription(), UseDragonExclusivePower(), 0, null, GetCardSource())

@@ -24,7 +24,7 @@ namespace RalvoLia.Cyvaro
 
         public override bool AskIfCardMayPreventAction<T>(TurnTakerController ttc, CardController preventer)
         {
-            return !HasClub && typeof(T) != typeof(PlayCardAction);
+            return !HasClub || typeof(T) != typeof(PlayCardAction);
         }
 
         private bool HasPlayedEscapeArtistThisTurn()

@@ -59,7 +59,7 @@ namespace RalvoLia.AlesiaCircus
                 base.GameController.ExhaustCoroutine(discardTopCard);
             }
 
-            if (base.GameController.DoesCardContainKeyword(discardCardResults.FirstOrDefault().CardToMove, guess.FirstOrDefault().SelectedWord, false, false))
+            if (base.GameController.DoesCardContainKeyword(discardCardResults.FirstOrDefault()?.CardToMove, guess.FirstOrDefault().SelectedWord, false, false))
             {
                 if (base.UseUnityCoroutines)
                 {

@@ -17,7 +17,7 @@ namespace RalvoLia.Cyvaro
         public override IEnumerator UsePower(int index = 0)
         {
             int powerNumber = GetPowerNumeral(0, 1);
-            int powerNumber2 = GetPowerNumeral(0, 2);
+            int powerNumber2 = GetPowerNumeral(1, 2);
             IEnumerator dealDamage = base.GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(base.GameController, base.CharacterCard), powerNumber2, DamageType.Projectile, powerNumber, false, powerNumber, cardSource: GetCardSource());
             if (base.UseUnityCoroutines)
             {
