@@ -16,9 +16,7 @@ namespace RalvoLia.Escarlata
 
 		public override IEnumerator UseIncapacitatedAbility(int index)
 		{
-			int choice = index;
-
-			if (choice == 0)
+			if (index == 0)
 			{
 				IEnumerator selectHero = GameController.SelectHeroToPlayCard(DecisionMaker, false, true, false, null, null, null, false, true, GetCardSource());
 				if (UseUnityCoroutines)
@@ -32,7 +30,7 @@ namespace RalvoLia.Escarlata
 				}
 				yield break;
 			}
-			if (choice == 1)
+			if (index == 1)
 			{
 				// Select a hero target
 				List<SelectCardDecision> SelectCardDecisions = new List<SelectCardDecision>();
@@ -86,21 +84,21 @@ namespace RalvoLia.Escarlata
 				}
 				yield break;
 			}
-			if (choice == 2)
+			if (index == 2)
 			{
 				// Select a deck
 				List<SelectLocationDecision> storedDecks = new List<SelectLocationDecision>();
 				Func<Location, bool> filter = (Location l) => IsVillain(l.OwnerTurnTaker) && (!l.IsSubDeck || l.IsVillain)
 						&& !l.OwnerTurnTaker.IsIncapacitatedOrOutOfGame
 						&& base.GameController.IsTurnTakerVisibleToCardSource(l.OwnerTurnTaker, base.GetCardSource());
-				IEnumerator ienumerator = base.GameController.SelectADeck(base.DecisionMaker, SelectionType.RevealCardFromDeck, filter, storedDecks, true, null, base.GetCardSource(null));
+				IEnumerator selectDeck = base.GameController.SelectADeck(base.DecisionMaker, SelectionType.RevealCardFromDeck, filter, storedDecks, true, null, base.GetCardSource(null));
 				if (UseUnityCoroutines)
 				{
-					yield return base.GameController.StartCoroutine(ienumerator);
+					yield return base.GameController.StartCoroutine(selectDeck);
 				}
 				else
 				{
-					base.GameController.ExhaustCoroutine(ienumerator);
+					base.GameController.ExhaustCoroutine(selectDeck);
 				}
 
 				List<Location> selectedVillainDecks = new List<Location>();
@@ -112,29 +110,29 @@ namespace RalvoLia.Escarlata
 				// Discard the top card of each hero deck and the selected deck
 				List<MoveCardAction> storedResultsOfCardsMoving = new List<MoveCardAction>();
 				Func<Location, bool> deckCriteria = (Location l) => !l.OwnerTurnTaker.IsIncapacitatedOrOutOfGame && ((l.IsDeck && l.IsHero) || selectedVillainDecks.Contains(l));
-				IEnumerator ienumerator2 = base.GameController.DiscardTopCardsOfDecks(base.DecisionMaker, deckCriteria, 1, null, storedResultsOfCardsMoving, (Card c) => c.IsOneShot, null, base.TurnTaker, base.GetCardSource(null));
+				IEnumerator discardTopCards = base.GameController.DiscardTopCardsOfDecks(base.DecisionMaker, deckCriteria, 1, null, storedResultsOfCardsMoving, (Card c) => c.IsOneShot, null, base.TurnTaker, base.GetCardSource(null));
 				if (UseUnityCoroutines)
 				{
-					yield return base.GameController.StartCoroutine(ienumerator2);
+					yield return base.GameController.StartCoroutine(discardTopCards);
 				}
 				else
 				{
-					base.GameController.ExhaustCoroutine(ienumerator2);
+					base.GameController.ExhaustCoroutine(discardTopCards);
 				}
 
 				// The environment deals fire damage equal to the number of one-shots discarded
-				Func<Card, int?> storedResultsDelegate = (Card c) => new int?(storedResultsOfCardsMoving.Where(delegate (MoveCardAction mca)
+				Func<Card, int?> numberOfOneShotsDiscarded = (Card c) => storedResultsOfCardsMoving.Where(delegate (MoveCardAction mca)
 				{
 					return mca.CardToMove.IsOneShot;
-				}).Count<MoveCardAction>());
-				IEnumerator ienumerator3 = base.GameController.SelectTargetsAndDealDamage(base.DecisionMaker, new DamageSource(base.GameController, base.FindEnvironment(null).TurnTaker), storedResultsDelegate, DamageType.Fire, () => 1, false, new int?(1), false, false, null, null, null, null, null, false, null, null, true, false, base.GetCardSource(null));
+				}).Count<MoveCardAction>();
+				IEnumerator dealDamage = base.GameController.SelectTargetsAndDealDamage(base.DecisionMaker, new DamageSource(base.GameController, base.FindEnvironment(null).TurnTaker), numberOfOneShotsDiscarded, DamageType.Fire, () => 1, false, 1, false, false, null, null, null, null, null, false, null, null, true, false, base.GetCardSource(null));
 				if (UseUnityCoroutines)
 				{
-					yield return base.GameController.StartCoroutine(ienumerator3);
+					yield return base.GameController.StartCoroutine(dealDamage);
 				}
 				else
 				{
-					base.GameController.ExhaustCoroutine(ienumerator3);
+					base.GameController.ExhaustCoroutine(dealDamage);
 				}
 			}
 			yield break;
@@ -145,7 +143,7 @@ namespace RalvoLia.Escarlata
 			int powerNumeral = GetPowerNumeral(0, 1);
 			int powerNumeral2 = GetPowerNumeral(1, 1);
 			// Deal fire damage
-			IEnumerator dealOneFireDamage = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, base.Card), powerNumeral2, DamageType.Fire, new int?(powerNumeral), false, new int?(powerNumeral));
+			IEnumerator dealOneFireDamage = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, base.Card), powerNumeral2, DamageType.Fire, powerNumeral, false, powerNumeral);
 			if (UseUnityCoroutines)
 			{
 				yield return GameController.StartCoroutine(dealOneFireDamage);

@@ -36,7 +36,7 @@ namespace RalvoLia.Escarlata
                 case 1:
                     {
                         //The environment deals 1 target 2 fire damage.
-                        IEnumerator envDamage = base.GameController.SelectTargetsAndDealDamage(this.HeroTurnTakerController, new DamageSource(base.GameController, FindEnvironment().TurnTaker), 2, DamageType.Fire, new int?(1), false, new int?(1), false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource(null));
+                        IEnumerator envDamage = base.GameController.SelectTargetsAndDealDamage(this.HeroTurnTakerController, new DamageSource(base.GameController, FindEnvironment().TurnTaker), 2, DamageType.Fire, 1, false, 1, false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource(null));
                         if (base.UseUnityCoroutines)
                         {
                             yield return base.GameController.StartCoroutine(envDamage);

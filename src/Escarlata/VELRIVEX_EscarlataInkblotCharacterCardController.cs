@@ -90,8 +90,8 @@ namespace RalvoLia.Escarlata
 
         public override IEnumerator UsePower(int index = 0)
         {
-            List<SelectCardDecision> selectCardDecision = new List<SelectCardDecision>();
-            IEnumerator chooseTarget = base.GameController.SelectCardAndStoreResults(DecisionMaker, SelectionType.ReducedDamage, new LinqCardCriteria((Card c) => c.IsTarget && !c.IsHero && c.IsInPlay, null, true, false, null, null, false), selectCardDecision, false, false, null, true, GetCardSource());
+            List<SelectCardDecision> selectCardDecisions = new List<SelectCardDecision>();
+            IEnumerator chooseTarget = base.GameController.SelectCardAndStoreResults(DecisionMaker, SelectionType.ReducedDamage, new LinqCardCriteria((Card c) => c.IsTarget && !c.IsHero && c.IsInPlay, null, true, false, null, null, false), selectCardDecisions, false, false, null, true, GetCardSource());
             if (this.UseUnityCoroutines)
             {
                 yield return base.GameController.StartCoroutine(chooseTarget);
@@ -100,9 +100,9 @@ namespace RalvoLia.Escarlata
             {
                 base.GameController.ExhaustCoroutine(chooseTarget);
             }
-            if (DidSelectCard(selectCardDecision))
+            if (DidSelectCard(selectCardDecisions))
             {
-                Card selectedTarget = selectCardDecision.First().SelectedCard;
+                Card selectedTarget = selectCardDecisions.First().SelectedCard;
                 IncreaseDamageStatusEffect increaseDamageStatus = new IncreaseDamageStatusEffect(GetPowerNumeral(0, 1));
                 increaseDamageStatus.UntilEndOfNextTurn(TurnTaker);
                 increaseDamageStatus.TargetCriteria.IsSpecificCard = selectedTarget;

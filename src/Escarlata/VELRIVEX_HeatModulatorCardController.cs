@@ -51,7 +51,7 @@ namespace RalvoLia.Escarlata
             IncreaseDamageStatusEffect damageStatusEffect = new IncreaseDamageStatusEffect(1);
             damageStatusEffect.SourceCriteria.IsSpecificCard = CharacterCard;
             damageStatusEffect.DamageTypeCriteria.AddType(DamageType.Fire);
-            damageStatusEffect.TargetCriteria.IsHero = new bool?(false);
+            damageStatusEffect.TargetCriteria.IsHero = false;
             damageStatusEffect.UntilStartOfNextTurn(TurnTaker);
             IEnumerator applyDamageBuff = base.AddStatusEffect(damageStatusEffect, true);
             if (base.UseUnityCoroutines)
@@ -70,7 +70,7 @@ namespace RalvoLia.Escarlata
             ReduceDamageStatusEffect damageStatusEffect = new ReduceDamageStatusEffect(1);
             damageStatusEffect.SourceCriteria.IsSpecificCard = CharacterCard;
             damageStatusEffect.DamageTypeCriteria.AddType(DamageType.Fire);
-            damageStatusEffect.TargetCriteria.IsHero = new bool?(false);
+            damageStatusEffect.TargetCriteria.IsHero = false;
             damageStatusEffect.UntilThisTurnIsOver(Game);
             IEnumerator applyDamageDebuff = base.AddStatusEffect(damageStatusEffect, true);
             if (base.UseUnityCoroutines)

@@ -19,7 +19,7 @@ namespace RalvoLia.Escarlata
 
 		public IEnumerator SelectAndDealDamage(ActivateAbilityAction action)
 		{
-			IEnumerator dealDamage = this.GameController.SelectTargetsAndDealDamage(this.DecisionMaker, new DamageSource(this.GameController, base.CharacterCard), 1, DamageType.Fire, new int?(1), false, new int?(1), false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource());
+			IEnumerator dealDamage = this.GameController.SelectTargetsAndDealDamage(this.DecisionMaker, new DamageSource(this.GameController, base.CharacterCard), 1, DamageType.Fire, 1, false, 1, false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource());
 			if (base.UseUnityCoroutines)
 			{
 				yield return this.GameController.StartCoroutine(dealDamage);

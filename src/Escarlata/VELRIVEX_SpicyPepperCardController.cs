@@ -37,7 +37,7 @@ namespace RalvoLia.Escarlata
 
         private IEnumerator DamageDrawAndBoost(GameAction action)
         {
-            Func<Card, int?> amountOfDamage = (Card c) => new int?(Convert.ToInt32(Math.Floor((double)(this.HeroTurnTaker.NumberOfCardsInHand / 2.0))));
+            Func<Card, int?> amountOfDamage = (Card c) => Convert.ToInt32(Math.Floor(this.HeroTurnTaker.NumberOfCardsInHand / 2.0));
             IEnumerator dealSelfDamage = base.DealDamage(base.CharacterCard, (Card c) => c == base.CharacterCard, amountOfDamage, DamageType.Fire, false, false, null, null, null, false, null, null, false, true);
             if (base.UseUnityCoroutines)
             {
@@ -59,7 +59,7 @@ namespace RalvoLia.Escarlata
             IncreaseDamageStatusEffect damageStatusEffect = new IncreaseDamageStatusEffect(1);
             damageStatusEffect.SourceCriteria.IsSpecificCard = CharacterCard;
             damageStatusEffect.DamageTypeCriteria.AddType(DamageType.Fire);
-            damageStatusEffect.TargetCriteria.IsHero = new bool?(false);
+            damageStatusEffect.TargetCriteria.IsHero = false;
             damageStatusEffect.UntilStartOfNextTurn(TurnTaker);
             IEnumerator applyDamageBuff = base.AddStatusEffect(damageStatusEffect, true);
             if (base.UseUnityCoroutines)

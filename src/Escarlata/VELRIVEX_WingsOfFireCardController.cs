@@ -28,10 +28,10 @@ namespace RalvoLia.Escarlata
 
         public override IEnumerator UsePower(int index = 0)
         {
-            int i = GetPowerNumeral(0, 1);
-            int j = GetPowerNumeral(1, 3);
+            int numberOfTargets = GetPowerNumeral(0, 1);
+            int damageAmount = GetPowerNumeral(1, 3);
 
-            IEnumerator coroutine = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, CharacterCard), j, DamageType.Fire, i, false, i, false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource());
+            IEnumerator coroutine = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, CharacterCard), damageAmount, DamageType.Fire, numberOfTargets, false, numberOfTargets, false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource());
 
             if (UseUnityCoroutines)
             {
