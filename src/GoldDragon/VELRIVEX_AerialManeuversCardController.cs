@@ -27,7 +27,7 @@ namespace RalvoLia.GoldDragon
             damageStatusEffect.TargetCriteria.IsSpecificCard = base.CharacterCard;
             damageStatusEffect.BeforeOrAfter = BeforeOrAfter.Before;
 
-            damageStatusEffect.NumberOfUses = new int?(1);
+            damageStatusEffect.NumberOfUses = 1;
 
             IEnumerator addDamageStatusEffect = base.AddStatusEffect(damageStatusEffect, true);
             if (base.UseUnityCoroutines)

@@ -117,12 +117,12 @@ namespace RalvoLia.GoldDragon
 				yield return this.GameController.StartCoroutine(drawOrPlay);
 		}
 
-		private IEnumerator SetDivingSaveFlags(bool flag)
+		private IEnumerator SetDivingSaveFlags(bool basicMode)
 		{
 			var DivingSaves = TurnTaker.GetCardsByIdentifier("VELRIVEX_DivingSave");
 			foreach(Card ds in DivingSaves)
 			{
-				GameController.FindCardController(ds).SetCardProperty("DivingSaveBasicMode", flag);
+				GameController.FindCardController(ds).SetCardProperty("DivingSaveBasicMode", basicMode);
 				GameController.FindCardController(ds).SetCardProperty("DivingSaveModeSelected", true);
 			}
 

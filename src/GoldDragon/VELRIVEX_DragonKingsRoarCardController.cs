@@ -14,8 +14,8 @@ namespace RalvoLia.GoldDragon
         {
             //Until the end of this turn, non-hero targets cannot deal damage.
             CannotDealDamageStatusEffect damageStatusEffect = new CannotDealDamageStatusEffect();
-            damageStatusEffect.SourceCriteria.IsHero = new bool?(false);
-            damageStatusEffect.SourceCriteria.IsTarget = new bool?(true);
+            damageStatusEffect.SourceCriteria.IsHero = false;
+            damageStatusEffect.SourceCriteria.IsTarget = true;
             damageStatusEffect.UntilThisTurnIsOver(base.Game);
 
             IEnumerator addCannotDealDamageStatus = base.AddStatusEffect(damageStatusEffect, true);

@@ -83,9 +83,7 @@ namespace RalvoLia.GoldDragon
 
 		public override IEnumerator UseIncapacitatedAbility(int index)
 		{
-			int abilityIndex = index;
-			int selectedAbility = abilityIndex;
-			switch (selectedAbility)
+			switch (index)
 			{
 				case 0:
 					{
@@ -123,8 +121,8 @@ namespace RalvoLia.GoldDragon
 					}
 				case 1:
 					{
-						List<SelectTurnTakerDecision> d = new List<SelectTurnTakerDecision>();
-						IEnumerator selectHero = base.GameController.SelectHeroTurnTaker(base.HeroTurnTakerController, SelectionType.UseCard, false, false, d, new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero && !tt.ToHero().IsIncapacitatedOrOutOfGame, "active heroes"), null, false, null, null, true, null, GetCardSource());
+						List<SelectTurnTakerDecision> storedHeroResults = new List<SelectTurnTakerDecision>();
+						IEnumerator selectHero = base.GameController.SelectHeroTurnTaker(base.HeroTurnTakerController, SelectionType.UseCard, false, false, storedHeroResults, new LinqTurnTakerCriteria((TurnTaker tt) => tt.IsHero && !tt.ToHero().IsIncapacitatedOrOutOfGame, "active heroes"), null, false, null, null, true, null, GetCardSource());
 						if (base.GameController.UseUnityCoroutines)
 						{
 							yield return base.GameController.StartCoroutine(selectHero);
@@ -133,19 +131,19 @@ namespace RalvoLia.GoldDragon
 						{
 							base.GameController.ExhaustCoroutine(selectHero);
 						}
-						TurnTaker selectedTurnTaker = base.GameController.GetSelectedTurnTaker(d);
+						TurnTaker selectedTurnTaker = base.GameController.GetSelectedTurnTaker(storedHeroResults);
 						if (selectedTurnTaker != null)
 						{
 							HeroTurnTakerController selectedHero = base.GameController.FindTurnTakerController(selectedTurnTaker).ToHero();
 							List<Card> storedCharacter = new List<Card>();
-							IEnumerator characterCard = base.GameController.FindCharacterCard(selectedHero, selectedHero.TurnTaker, SelectionType.UseCard, storedCharacter, true, null, null, null);
+							IEnumerator findCharacterCard = base.GameController.FindCharacterCard(selectedHero, selectedHero.TurnTaker, SelectionType.UseCard, storedCharacter, true, null, null, null);
 							if (base.GameController.UseUnityCoroutines)
 							{
-								yield return base.GameController.StartCoroutine(characterCard);
+								yield return base.GameController.StartCoroutine(findCharacterCard);
 							}
 							else
 							{
-								base.GameController.ExhaustCoroutine(characterCard);
+								base.GameController.ExhaustCoroutine(findCharacterCard);
 							}
 							Card selectedCharacterCard = storedCharacter.FirstOrDefault<Card>();
 							if (selectedCharacterCard != null)

@@ -39,9 +39,9 @@ namespace RalvoLia.GoldDragon
             }
             else
             {
-                int amountOfDraconicStrengthToGain = GetPowerNumeral(0, 3);
+                int tokensToAdd = GetPowerNumeral(0, 3);
 
-                IEnumerator addTokens = GameController.AddTokensToPool(this.TimeLimitPool, amountOfDraconicStrengthToGain, GetCardSource());
+                IEnumerator addTokens = GameController.AddTokensToPool(this.TimeLimitPool, tokensToAdd, GetCardSource());
                 if (UseUnityCoroutines)
                 {
                     yield return GameController.StartCoroutine(addTokens);

@@ -44,9 +44,8 @@ namespace RalvoLia.GoldDragon
 					{
 						base.GameController.ExhaustCoroutine(promptForPower);
 					}
-					bool? flag = yesNoResults.FirstOrDefault<YesNoCardDecision>().Answer;
-					bool flag2 = true;
-					if (flag.GetValueOrDefault() == flag2 && flag != null)
+					bool? useCardPower = yesNoResults.FirstOrDefault<YesNoCardDecision>().Answer;
+					if (useCardPower == true)
 					{
 						IEnumerator usePower = base.UsePowerOnOtherCard(cardPlayed, 0, true);
 						if (base.UseUnityCoroutines)
@@ -57,12 +56,7 @@ namespace RalvoLia.GoldDragon
 						{
 							base.GameController.ExhaustCoroutine(usePower);
 						}
-						GameController gameController2 = base.GameController;
-						HeroTurnTakerController decisionMaker2 = DecisionMaker;
-						Card card2 = cardPlayed;
-						bool doNotCountDestruction = false;
-						bool? flagObject = null;
-						IEnumerator destroyCard = gameController2.DestroyCard(decisionMaker2, card2, doNotCountDestruction, null, null, flagObject, null, null, null, null, null, GetCardSource(null));
+						IEnumerator destroyCard = base.GameController.DestroyCard(DecisionMaker, cardPlayed, false, null, null, null, null, null, null, null, null, GetCardSource(null));
 						if (base.UseUnityCoroutines)
 						{
 							yield return base.GameController.StartCoroutine(destroyCard);
@@ -132,7 +126,7 @@ namespace RalvoLia.GoldDragon
 						{
 							ReduceDamageStatusEffect damageStatusEffect = new ReduceDamageStatusEffect(5);
 							damageStatusEffect.TargetCriteria.IsSpecificCard = selectedCard;
-							damageStatusEffect.NumberOfUses = new int?(1);
+							damageStatusEffect.NumberOfUses = 1;
 							IEnumerator addReduceDamage = AddStatusEffect(damageStatusEffect, true);
 							if (UseUnityCoroutines)
 							{
@@ -163,14 +157,14 @@ namespace RalvoLia.GoldDragon
 					{
 						Handelabra.Sentinels.Engine.Controller.HeroTurnTakerController selectedHero = GameController.FindTurnTakerController(selectedTurnTaker).ToHero();
 						List<Card> storedCharacter = new List<Card>();
-						IEnumerator characterCard = GameController.FindCharacterCard(selectedHero, selectedHero.TurnTaker, SelectionType.TargetNonSelf, storedCharacter, true, null, null, null);
+						IEnumerator findCharacterCard = GameController.FindCharacterCard(selectedHero, selectedHero.TurnTaker, SelectionType.TargetNonSelf, storedCharacter, true, null, null, null);
 						if (GameController.UseUnityCoroutines)
 						{
-							yield return base.GameController.StartCoroutine(characterCard);
+							yield return base.GameController.StartCoroutine(findCharacterCard);
 						}
 						else
 						{
-							base.GameController.ExhaustCoroutine(characterCard);
+							base.GameController.ExhaustCoroutine(findCharacterCard);
 						}
 						Card selectedCharacterCard = storedCharacter.FirstOrDefault<Card>();
                         if (selectedCharacterCard != null)
@@ -188,7 +182,7 @@ namespace RalvoLia.GoldDragon
 							DamageType? selectedDamageType = GetSelectedDamageType(typeStoredResults);
 							if (selectedDamageType != null)
 							{
-								IEnumerator dealDamage = GameController.SelectTargetsAndDealDamage(HeroTurnTakerController, new DamageSource(GameController, selectedCharacterCard), 4, selectedDamageType.Value, new int?(1), false, new int?(1), false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource());
+								IEnumerator dealDamage = GameController.SelectTargetsAndDealDamage(HeroTurnTakerController, new DamageSource(GameController, selectedCharacterCard), 4, selectedDamageType.Value, 1, false, 1, false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource());
 								if (GameController.UseUnityCoroutines)
 								{
 									yield return base.GameController.StartCoroutine(dealDamage);
@@ -202,8 +196,8 @@ namespace RalvoLia.GoldDragon
 					}
 					break;
 				case 2:
-					IEnumerator destroyOngoing = GameController.SelectAndDestroyCards(HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing, "ongoing"), new int?(1), false, new int?(0), null, null, null, false, null, null, null, GetCardSource());
-					IEnumerator destroyEnvironment = GameController.SelectAndDestroyCards(HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsEnvironment, "environment"), new int?(1), false, new int?(0), null, null, null, false, null, null, null, GetCardSource());
+					IEnumerator destroyOngoing = GameController.SelectAndDestroyCards(HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsOngoing, "ongoing"), 1, false, 0, null, null, null, false, null, null, null, GetCardSource());
+					IEnumerator destroyEnvironment = GameController.SelectAndDestroyCards(HeroTurnTakerController, new LinqCardCriteria((Card c) => c.IsEnvironment, "environment"), 1, false, 0, null, null, null, false, null, null, null, GetCardSource());
 					if (GameController.UseUnityCoroutines)
 					{
 						yield return base.GameController.StartCoroutine(destroyOngoing);

@@ -117,7 +117,7 @@ namespace RalvoLia.GoldDragon
 
 			DestructionInProgress = true;
 
-			Func<GameAction, IEnumerator> DoAfterDestroyOrbIsFinished = AddBeforeDestroyAction(this.PerformOrbDamageEffect);
+			Func<GameAction, IEnumerator> beforeDestroy = AddBeforeDestroyAction(this.PerformOrbDamageEffect);
 
 			IEnumerator destroyCard = GameController.DestroyCard(
 					DecisionMaker,
@@ -135,7 +135,7 @@ namespace RalvoLia.GoldDragon
 			}
 
 			// Clear Response
-			RemoveDestroyAction(BeforeOrAfter.Before, DoAfterDestroyOrbIsFinished);
+			RemoveDestroyAction(BeforeOrAfter.Before, beforeDestroy);
 
 			DestructionInProgress = false;
 		}
