@@ -41,7 +41,7 @@ namespace RalvoLia.LaNocturna
 
             dealDamage = base.DealDamageToLowestHP(base.Card, 1,
                 targetCriteria,
-                (Card c) => new int?(3),
+                (Card c) => 3,
                 DamageType.Infernal);
 
             if(UseUnityCoroutines)

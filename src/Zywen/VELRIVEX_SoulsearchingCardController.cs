@@ -25,8 +25,8 @@ namespace RalvoLia.Zywen
                 yield return GameController.StartCoroutine(askToDraw);
             else
                 GameController.ExhaustCoroutine(askToDraw);
-            bool drewCard = askToDrawResults.Count > 0 && askToDrawResults[0].Answer == true;
-            if (drewCard)
+            bool choseToDraw = askToDrawResults.Count > 0 && askToDrawResults[0].Answer == true;
+            if (choseToDraw)
             {
                 List<DrawCardAction> drawResults = new List<DrawCardAction>();
                 IEnumerator drawOne = DrawCard(HeroTurnTaker, storedResults: drawResults);

@@ -50,12 +50,12 @@ namespace RalvoLia.Zywen
 			int? result;
 			try
 			{
-				result = new int?(base.GameController.Game.Journal.DealDamageEntriesFromCardToCardThisTurn(base.CharacterCard, base.CharacterCard).Where((DealDamageJournalEntry e) => e.DamageType == DamageType.Infernal).Select((DealDamageJournalEntry e) => e.Amount).Sum());
+				result = base.GameController.Game.Journal.DealDamageEntriesFromCardToCardThisTurn(base.CharacterCard, base.CharacterCard).Where((DealDamageJournalEntry e) => e.DamageType == DamageType.Infernal).Select((DealDamageJournalEntry e) => e.Amount).Sum();
 			}
 			catch (OverflowException ex)
 			{
-				Log.Warning("GetFireDamageToAbsoluteZeroSinceLastTurn overflowed: " + ex.Message);
-				result = new int?(int.MaxValue);
+				Log.Warning("GetInfernalDamageZywenDealtHerselfThisTurn overflowed: " + ex.Message);
+				result = int.MaxValue;
 			}
 			return result;
 		}

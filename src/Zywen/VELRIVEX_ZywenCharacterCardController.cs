@@ -33,7 +33,7 @@ namespace RalvoLia.Zywen
                         {
                             var selectedHeroTarget = selectHeroResults.FirstOrDefault().SelectedCard;
                             //Dealing 1 fire damage
-                            IEnumerator dealDamage = GameController.SelectTargetsAndDealDamage(GameController.FindHeroTurnTakerController(selectedHeroTarget.Owner.ToHero()), new DamageSource(GameController, selectedHeroTarget), 1, DamageType.Fire, new int?(1), false, new int?(0), false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource());
+                            IEnumerator dealDamage = GameController.SelectTargetsAndDealDamage(GameController.FindHeroTurnTakerController(selectedHeroTarget.Owner.ToHero()), new DamageSource(GameController, selectedHeroTarget), 1, DamageType.Fire, 1, false, 0, false, false, false, null, null, null, null, null, false, null, null, false, null, GetCardSource());
                             if (base.UseUnityCoroutines)
                                 yield return GameController.StartCoroutine(dealDamage);
                             else
@@ -80,7 +80,7 @@ namespace RalvoLia.Zywen
             List<DealDamageAction> damageResults = new List<DealDamageAction>();
 
             // This hero may deal a certain number of times
-            IEnumerator dealOneFireDamage = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, Card), powerNumeral2, DamageType.Fire, new System.Nullable<int>(powerNumeral1), false, new int?(powerNumeral1), false, false, false, null, null, damageResults, null, null, false, null, null, false, null, GetCardSource());
+            IEnumerator dealOneFireDamage = GameController.SelectTargetsAndDealDamage(DecisionMaker, new DamageSource(GameController, Card), powerNumeral2, DamageType.Fire, powerNumeral1, false, powerNumeral1, false, false, false, null, null, damageResults, null, null, false, null, null, false, null, GetCardSource());
 
             // Make that decision
             if (UseUnityCoroutines)
@@ -264,7 +264,7 @@ namespace RalvoLia.Zywen
             base.AddIncreaseDamageTrigger((DealDamageAction dda) => IsThisCardNextToCard(dda.DamageSource), 1);
 
             // At the start of your turn, destroy this card
-            AddStartOfTurnTrigger((TurnTaker tt) => tt == TurnTaker, new Func<PhaseChangeAction, IEnumerator>(DestroyThisCardResponse), TriggerType.DestroySelf, null, false);
+            AddStartOfTurnTrigger((TurnTaker tt) => tt == TurnTaker, DestroyThisCardResponse, TriggerType.DestroySelf, null, false);
         }
 
         public override IEnumerator DeterminePlayLocation(

@@ -19,7 +19,7 @@ namespace RalvoLia.Zywen
         public override void AddTriggers()
         {
             AddTrigger((DealDamageAction dealDamage) => dealDamage.DamageType == DamageType.Infernal && dealDamage.DidDealDamage && dealDamage.DamageSource.IsSameCard(CharacterCard) && dealDamage.Target == CharacterCard,
-                new Func<DealDamageAction, IEnumerator>(OnSelfDamageEffect), SelfDamageTriggerType, TriggerTiming.After);
+                OnSelfDamageEffect, SelfDamageTriggerType, TriggerTiming.After);
         }
 
 		protected virtual IEnumerator OnSelfDamageEffect(GameAction gameAction)
