@@ -51,14 +51,14 @@ namespace RalvoLia.Cyvaro
             if (DidPlayerAnswerYes(storedResults))
             {
                 Func<GameAction, IEnumerator> action = AddBeforeDestroyAction(AddSuggestionStatusEffect);
-                IEnumerator addedStatusEffect = GameController.DestroyCard(DecisionMaker, Card, true);
+                IEnumerator destroyThisCard = GameController.DestroyCard(DecisionMaker, Card, true);
                 if (UseUnityCoroutines)
                 {
-                    yield return GameController.StartCoroutine(addedStatusEffect);
+                    yield return GameController.StartCoroutine(destroyThisCard);
                 }
                 else
                 {
-                    GameController.ExhaustCoroutine(addedStatusEffect);
+                    GameController.ExhaustCoroutine(destroyThisCard);
                 }
                 RemoveDestroyAction(BeforeOrAfter.Before, action);
             }

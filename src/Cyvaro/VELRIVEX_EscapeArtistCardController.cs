@@ -37,7 +37,7 @@ namespace RalvoLia.Cyvaro
             return Card.IsInLocation(HeroTurnTaker.Hand) &&
                 !HasPlayedEscapeArtistThisTurn() &&
                 pca.ToPhase.IsPlayCard &&
-                (!CanPlayCards((TurnTakerController)DecisionMaker) ||
+                (!CanPlayCards(DecisionMaker) ||
                 !CanPlayCardsFromHand(DecisionMaker) ||
                 !AskIfCardCanBePlayed(this))
                 && HasClub;

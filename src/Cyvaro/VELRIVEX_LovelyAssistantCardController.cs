@@ -23,7 +23,7 @@ namespace RalvoLia.Cyvaro
                 List<SelectTurnTakerDecision> selectPlayerDecisions = new List<SelectTurnTakerDecision>();
 
                 IEnumerator selectPlayer = GameController.SelectHeroTurnTaker(DecisionMaker, SelectionType.RevealCards, false, false
-                    , selectPlayerDecisions, new LinqTurnTakerCriteria((TurnTaker tt) => tt != ((TurnTakerController)DecisionMaker).TurnTaker), cardSource: GetCardSource());
+                    , selectPlayerDecisions, new LinqTurnTakerCriteria((TurnTaker tt) => tt != DecisionMaker.TurnTaker), cardSource: GetCardSource());
                 if (UseUnityCoroutines) yield return GameController.StartCoroutine(selectPlayer);
                 else GameController.ExhaustCoroutine(selectPlayer);
 
@@ -83,7 +83,7 @@ namespace RalvoLia.Cyvaro
             else
             {
                 IEnumerator usePower = GameController.SelectHeroToUsePower(DecisionMaker
-                    , false, true, false, null, null, new LinqTurnTakerCriteria((TurnTaker tt) => tt != ((TurnTakerController)DecisionMaker).TurnTaker), true, true, GetCardSource());
+                    , false, true, false, null, null, new LinqTurnTakerCriteria((TurnTaker tt) => tt != DecisionMaker.TurnTaker), true, true, GetCardSource());
                 if (UseUnityCoroutines) yield return GameController.StartCoroutine(usePower);
                 else GameController.ExhaustCoroutine(usePower);
             }
