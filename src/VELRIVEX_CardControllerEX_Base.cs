@@ -80,7 +80,7 @@ namespace RalvoLia
                     }
 
                     // Have the hero player view the revealed cards and choose which to move.
-                    SelectCardsDecision selectCardsDecision = new SelectCardsDecision(this.GameController, hero, (Card c) => revealed.MatchingCards.Contains(c), choiceType, new int?(numberOfRevealedCardsToChoose), false, null, false, false, false, null, null, null, null, base.GetCardSource(null));
+                    SelectCardsDecision selectCardsDecision = new SelectCardsDecision(this.GameController, hero, (Card c) => revealed.MatchingCards.Contains(c), choiceType, numberOfRevealedCardsToChoose, false, null, false, false, false, null, null, null, null, base.GetCardSource(null));
 
                     List<SelectCardDecision> storedResults = new List<SelectCardDecision>();
                     IEnumerator selectCardCoroutine = this.GameController.SelectCardsAndDoAction(selectCardsDecision, (SelectCardDecision d) => this.GameController.SelectLocationAndMoveCard(hero, d.SelectedCard, destinations, isPutIntoPlay, true, null, null, null, false, false, null, false, null), storedResults, null, base.GetCardSource(null), null, false, null);

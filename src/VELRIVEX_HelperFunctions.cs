@@ -184,13 +184,9 @@ namespace RalvoLia
 
 		public static IEnumerator CleanupCardsAtLocations(CardController cc, List<Location> checkLocations, Location originalLocation, bool toBottom = false, bool addInhibitorException = true, bool shuffleAfterwards = false, bool sendMessage = false, bool isDiscard = false, bool isReturnedToOriginalLocation = true, List<Card> cardsInList = null)
 		{
-
-			CardController cardController = cc;
 			if (checkLocations != null)
 			{
-				int i = 0;
-				int num;
-				for (; i < checkLocations.Count(); i = num)
+				for (int i = 0; i < checkLocations.Count(); i++)
 				{
 					Location location = checkLocations.ElementAt(i);
 					List<Card> cards = (cardsInList == null) ? location.Cards.ToList() : location.Cards.Where((Card c) => cardsInList.Contains(c)).ToList();
@@ -206,49 +202,48 @@ namespace RalvoLia
 							}
 							string message = string.Format("{0} will be {2} to {1}.", (from c in cards
 																					   select c.Title).ToCommaList(true), originalLocation.GetFriendlyName(), returnedMessageString);
-							IEnumerator coroutine = cardController.GameController.SendMessageAction(message, Priority.Medium, cardController.GetCardSource(), cards, false);
-							if (cardController.UseUnityCoroutines)
+							IEnumerator coroutine = cc.GameController.SendMessageAction(message, Priority.Medium, cc.GetCardSource(), cards, false);
+							if (cc.UseUnityCoroutines)
 							{
-								yield return cardController.GameController.StartCoroutine(coroutine);
+								yield return cc.GameController.StartCoroutine(coroutine);
 							}
 							else
 							{
-								cardController.GameController.ExhaustCoroutine(coroutine);
+								cc.GameController.ExhaustCoroutine(coroutine);
 							}
 						}
 						if (addInhibitorException)
 						{
-							cardController.GameController.AddInhibitorException(cardController, (GameAction a) => a is BulkMoveCardsAction);
+							cc.GameController.AddInhibitorException(cc, (GameAction a) => a is BulkMoveCardsAction);
 						}
 						cards.Reverse();
-						IEnumerator coroutine2 = cardController.GameController.BulkMoveCards(cardController.TurnTakerController, cards, originalLocation, toBottom, true, null, isDiscard, null);
-						if (cardController.UseUnityCoroutines)
+						IEnumerator coroutine2 = cc.GameController.BulkMoveCards(cc.TurnTakerController, cards, originalLocation, toBottom, true, null, isDiscard, null);
+						if (cc.UseUnityCoroutines)
 						{
-							yield return cardController.GameController.StartCoroutine(coroutine2);
+							yield return cc.GameController.StartCoroutine(coroutine2);
 						}
 						else
 						{
-							cardController.GameController.ExhaustCoroutine(coroutine2);
+							cc.GameController.ExhaustCoroutine(coroutine2);
 						}
 						if (addInhibitorException)
 						{
-							cardController.GameController.RemoveInhibitorException(cardController);
+							cc.GameController.RemoveInhibitorException(cc);
 						}
 					}
 					cards = null;
-					num = i + 1;
 				}
 			}
 			if (shuffleAfterwards)
 			{
-				IEnumerator coroutine3 = cardController.GameController.ShuffleLocation(originalLocation, null, cardController.GetCardSource());
-				if (cardController.UseUnityCoroutines)
+				IEnumerator coroutine3 = cc.GameController.ShuffleLocation(originalLocation, null, cc.GetCardSource());
+				if (cc.UseUnityCoroutines)
 				{
-					yield return cardController.GameController.StartCoroutine(coroutine3);
+					yield return cc.GameController.StartCoroutine(coroutine3);
 				}
 				else
 				{
-					cardController.GameController.ExhaustCoroutine(coroutine3);
+					cc.GameController.ExhaustCoroutine(coroutine3);
 				}
 			}
 			yield break;
@@ -293,18 +288,16 @@ namespace RalvoLia
 
 		public static bool DidPlayerAnswerYes(YesNoDecision decision)
 		{
-			bool? answer;
+			bool answer;
 			if (decision != null && decision.Completed && decision.Answer != null)
 			{
-				bool? flag = decision.Answer;
-				bool value = true;
-				answer = flag.GetValueOrDefault() == value && flag != null;
+				answer = decision.Answer == true;
 			}
 			else
 			{
 				answer = false;
 			}
-			return (bool)answer;
+			return answer;
 		}
     }
 }

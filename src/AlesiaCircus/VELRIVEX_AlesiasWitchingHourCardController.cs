@@ -38,8 +38,8 @@ namespace RalvoLia.AlesiaCircus
             //Heroes Failed: Heroes choose 1:
             // discard equipment card or discard 2 cards.
             Func<HeroTurnTakerController, IEnumerable<Function>> functions = (httc) => new[]{
-                new Function(httc, "Discard equipment card", SelectionType.DiscardCard, () => SelectAndDiscardCards(httc, new int?(1), false, null, null, false, null, null, new LinqCardCriteria((c)=>GameController.IsEquipment(c))), httc.HeroTurnTaker.Hand.Cards.Count( c=>GameController.IsEquipment( c ) ) >= 1),
-                new Function(httc, "Discard 2 cards", SelectionType.DiscardCard, () => SelectAndDiscardCards(httc, new int?(2)))
+                new Function(httc, "Discard equipment card", SelectionType.DiscardCard, () => SelectAndDiscardCards(httc, 1, false, null, null, false, null, null, new LinqCardCriteria((c)=>GameController.IsEquipment(c))), httc.HeroTurnTaker.Hand.Cards.Count( c=>GameController.IsEquipment( c ) ) >= 1),
+                new Function(httc, "Discard 2 cards", SelectionType.DiscardCard, () => SelectAndDiscardCards(httc, 2))
             };
             Func<HeroTurnTakerController, bool> includeHeroTurnTaker = (HeroTurnTakerController h) => h.IsHero && !h.HeroTurnTaker.IsIncapacitatedOrOutOfGame;
 

@@ -23,8 +23,8 @@ namespace RalvoLia.AlesiaCircus {
 			} else {
 				GameController.ExhaustCoroutine(findShow);
 			}
-			IEnumerable<TurnTaker> findHeroesWithLessThanHalfHP = GameController.FindTurnTakersWhere((TurnTaker tt) => tt.IsHero && tt.CharacterCards.Any((Card c) => c.HitPoints < c.MaximumHitPoints / 2));
-			if (findHeroesWithLessThanHalfHP.Any()) {
+			IEnumerable<TurnTaker> heroesWithLessThanHalfHP = GameController.FindTurnTakersWhere((TurnTaker tt) => tt.IsHero && tt.CharacterCards.Any((Card c) => c.HitPoints < c.MaximumHitPoints / 2));
+			if (heroesWithLessThanHalfHP.Any()) {
 				List<SelectTurnTakerDecision> selectTurnTakerResults = new List<SelectTurnTakerDecision>();
 				IEnumerator selectTurnTaker = GameController.SelectTurnTaker(DecisionMaker, SelectionType.EarnTicket, selectTurnTakerResults, false, false, (TurnTaker tt) => tt.IsHero && tt.CharacterCards.Any((Card c) => c.HitPoints < c.MaximumHitPoints / 2), null, null, false, true, false, GetCardSource(null));
 				if (UseUnityCoroutines) {

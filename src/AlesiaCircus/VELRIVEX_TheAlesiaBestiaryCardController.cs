@@ -28,13 +28,13 @@ namespace RalvoLia.AlesiaCircus
 
 		public override IEnumerator HeroesFailedShow()
 		{
-			List<DealDamageAction> i = new List<DealDamageAction>();
-			i.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Melee, false));
-			i.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Toxic, false));
-			i.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Sonic, false));
+			List<DealDamageAction> damageInstances = new List<DealDamageAction>();
+			damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Melee, false));
+			damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Toxic, false));
+			damageInstances.Add(new DealDamageAction(GetCardSource(), new DamageSource(GameController, Card), null, 1, DamageType.Sonic, false));
 
-			Func<Card, bool> or = (Card c) => c.IsHero;
-			IEnumerator damageAllHeroes = DealMultipleInstancesOfDamage(i, or);
+			Func<Card, bool> isHero = (Card c) => c.IsHero;
+			IEnumerator damageAllHeroes = DealMultipleInstancesOfDamage(damageInstances, isHero);
 			if (base.UseUnityCoroutines) yield return GameController.StartCoroutine(damageAllHeroes); else GameController.ExhaustCoroutine(damageAllHeroes);
 		}
 	}

@@ -19,7 +19,7 @@ namespace RalvoLia.Electrogeist
 		{
 			// Choose an environment or villain deck.
 			List<SelectLocationDecision> selectDeckResults = new List<SelectLocationDecision>();
-			IEnumerator chooseDeck = GameController.SelectADeck(this.DecisionMaker, SelectionType.RevealCardsFromDeck, new Func<Location, bool>(this.LocationCriteria), selectDeckResults, false, null, base.GetCardSource(null));
+			IEnumerator chooseDeck = GameController.SelectADeck(this.DecisionMaker, SelectionType.RevealCardsFromDeck, this.LocationCriteria, selectDeckResults, false, null, base.GetCardSource(null));
 			if (base.UseUnityCoroutines)
 			{
 				yield return base.GameController.StartCoroutine(chooseDeck);
@@ -45,28 +45,28 @@ namespace RalvoLia.Electrogeist
 			{
 				if (TurnTaker != null && TurnTaker.IsIncapacitatedOrOutOfGame) //Hero is incapacitated, innocent bystander
 				{
-					IEnumerator dealDiscardDecision = CleanupCardsAtLocations(new List<Location>() { deck.OwnerTurnTaker.Revealed }, deck, false, true, false, false, false, true, allRevealedCards);
+					IEnumerator cleanupRevealedCards = CleanupCardsAtLocations(new List<Location>() { deck.OwnerTurnTaker.Revealed }, deck, false, true, false, false, false, true, allRevealedCards);
 					if (base.UseUnityCoroutines)
 					{
-						yield return base.GameController.StartCoroutine(dealDiscardDecision);
+						yield return base.GameController.StartCoroutine(cleanupRevealedCards);
 					}
 					else
 					{
-						base.GameController.ExhaustCoroutine(dealDiscardDecision);
+						base.GameController.ExhaustCoroutine(cleanupRevealedCards);
 					}
 				}
 				else
 				{
 					//There are two or more cards, put one on top of the chosen deck and discard the other.
 					List<SelectCardsDecision> selectCardDecisions = new List<SelectCardsDecision>();
-					IEnumerator selectMoveCardToDeck01 = GameController.SelectCardsAndStoreResults(DecisionMaker, SelectionType.MoveCard, c => revealedCards.Contains(c), 1, selectCardDecisions, false, null, true, false, false, null, GetCardSource(null));
+					IEnumerator selectCardToPutOnDeck = GameController.SelectCardsAndStoreResults(DecisionMaker, SelectionType.MoveCard, c => revealedCards.Contains(c), 1, selectCardDecisions, false, null, true, false, false, null, GetCardSource(null));
 					if (base.UseUnityCoroutines)
 					{
-						yield return base.GameController.StartCoroutine(selectMoveCardToDeck01);
+						yield return base.GameController.StartCoroutine(selectCardToPutOnDeck);
 					}
 					else
 					{
-						base.GameController.ExhaustCoroutine(selectMoveCardToDeck01);
+						base.GameController.ExhaustCoroutine(selectCardToPutOnDeck);
 					}
 
 					foreach (var selectCardDecision in selectCardDecisions.FirstOrDefault().SelectCardDecisions)
@@ -89,14 +89,14 @@ namespace RalvoLia.Electrogeist
 					if (revealedCards.Count() > 0)
 					{
 						selectCardDecisions.Clear();
-						IEnumerator selectMoveCardToDeck20 = GameController.SelectCardsAndStoreResults(DecisionMaker, SelectionType.DiscardCard, c => revealedCards.Contains(c), 1, selectCardDecisions, false, null, true, false, false, null, GetCardSource(null));
+						IEnumerator selectCardToDiscard = GameController.SelectCardsAndStoreResults(DecisionMaker, SelectionType.DiscardCard, c => revealedCards.Contains(c), 1, selectCardDecisions, false, null, true, false, false, null, GetCardSource(null));
 						if (base.UseUnityCoroutines)
 						{
-							yield return base.GameController.StartCoroutine(selectMoveCardToDeck20);
+							yield return base.GameController.StartCoroutine(selectCardToDiscard);
 						}
 						else
 						{
-							base.GameController.ExhaustCoroutine(selectMoveCardToDeck20);
+							base.GameController.ExhaustCoroutine(selectCardToDiscard);
 						}
 
 						foreach (var selectCardDecision in selectCardDecisions.FirstOrDefault().SelectCardDecisions)

@@ -29,10 +29,10 @@ namespace RalvoLia.Other
 
         public override void AddStartOfGameTriggers()
         {
-            AddTrigger<CompletedCardPlayAction>((CompletedCardPlayAction c) => c.CardPlayed == Card && c.PlayCardAction.WasCardPlayed && c.PlayCardAction.CardSource.PowerSource != null && c.PlayCardAction.CardSource.PowerSource.TurnTakerController == TurnTakerController, TrickShotBonusEffect, MyTriggerType, TriggerTiming.After);
+            AddTrigger<CompletedCardPlayAction>((CompletedCardPlayAction c) => c.CardPlayed == Card && c.PlayCardAction.WasCardPlayed && c.PlayCardAction.CardSource.PowerSource != null && c.PlayCardAction.CardSource.PowerSource.TurnTakerController == TurnTakerController, PowerPlayedBonusEffect, MyTriggerType, TriggerTiming.After);
         }
 
-        private IEnumerator TrickShotBonusEffect(CompletedCardPlayAction arg)
+        private IEnumerator PowerPlayedBonusEffect(CompletedCardPlayAction arg)
         {
             yield break;
         }
